@@ -411,5 +411,13 @@ public class SkillParam
 		AGENT_PARTY,					/*	エージェントパーティ							*/
 		PLAYER_CATTLE_UNIT_EXIST,		/*	プレイヤーの牛属性のキャラが						*/
 		ENEMY_CATTLE_UNIT_EXIST,		/*	エネミーの牛属性のキャラが							*/
+		SELF_LIFE_EQUAL,				/*	自身のライフ割合が値と同じ						*/
+		SELF_LIFE_DOWN,					/*	自身のライフ割合が値以下						*/
+		SELF_LIFE_UP,					/*	自身のライフ割合が値以上						*/
+		SEND_DAMAGE_LIFE_PERCENT,		/*	与ダメージが相手ライフの割合					*/
+		DAMAGE_CONDITION_LIFE,			/*	ダメージ条件：ライフ							*/
+		TRUE_DAMAGE_CRITICAL,			/*	クリティカル時の確定ダメージ					*/
+		RARE_COST_UNIT,					/*	自身よりレア度(コスト)が高いユニット			*/
+		DOWN_COST_UNIT,					/*	自身よりレア度(コスト)が低いユニット			*/
 	}
 }

@@ -9,6 +9,8 @@ public class Unit
 		SHORT,
 		MIDDLE,
 		LONG,
+
+		NEAR = SHORT,
 	};
 
 	private static readonly string UNIT_FIRST_NAME = "unit/tex_unit_";

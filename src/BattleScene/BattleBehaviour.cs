@@ -215,6 +215,7 @@ public class BattleBehaviour : MonoBehaviour {
     private int m_UseBattleMapNo;
     /// <summary>中断バトル可否</summary>
     private bool m_bSuspendBtlEnable = true;
+    public bool IsSuspendBtlEnable { get { return m_bSuspendBtlEnable; } }
     /// <summary>リザルト獲得コイン</summary>
     private ulong m_ResultGetCoin;
     /// <summary>リザルトスキルボーナスコイン</summary>

@@ -1,44 +1,5 @@
 using UnityEngine;
 
-/// <summary>BGMのID</summary>
-public enum E_BGM_ID
-{
-	MENU,
-	BATTLE_ZENHAN,
-	BATTLE_ZENHAN_INTROONLY,
-	BATTLE_KOUHAN,
-	BATTLE_KOUHAN_INTROONLY,
-	MATCHING,
-	RESULT_WIN,
-	RESULT_LOSE,
-	RESULT_ALL_CLEAR,
-
-	MAX
-}
-
-/// <summary>SEのID</summary>
-public enum E_SE_ID
-{
-	OK,
-	CANCEL,
-	WALK,
-	SOWRD_01,
-	SOWRD_02,
-	CRITICAL,
-	DAMAGE,
-	ARROW,
-	MAGIC,
-	BOOST,
-	WEAK,
-	SKILL,
-	ERROR,
-	DEATH,
-	TREASURE_01,
-	TREASURE_02,
-	TREASURE_03,
-	MAX
-}
-
 public class GameSound
 {
 	/// <summary>BGM素材ファイル名</summary>

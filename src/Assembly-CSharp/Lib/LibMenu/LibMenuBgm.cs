@@ -96,7 +96,7 @@ namespace UnityLib
 		/// <param name="baseVolume">ボリューム</param>
 		/// <param name="bLoop">ループするか</param>
 		/// <param name="fadeCount">フェードフレーム数(0でフェードなし)</param>
-		public static void Play(string name, float baseVolume, bool bLoop, int fadeCount)
+		public static void Play(string name, float baseVolume, bool bLoop, int fadeCount = 0)
 		{
 			I.PlayCore(name, baseVolume, bLoop, fadeCount);
 		}
@@ -220,7 +220,7 @@ namespace UnityLib
 		/// どこでもBGM止める
 		/// </summary>
 		/// <param name="fadeCount">フェードフレーム数(0でフェードなし)</param>
-		public static void Stop(int fadeCount)
+		public static void Stop(int fadeCount = 0)
 		{
 			I.StopCore(fadeCount);
 		}

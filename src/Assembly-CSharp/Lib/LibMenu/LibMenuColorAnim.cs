@@ -48,7 +48,7 @@ namespace UnityLib
 		/// <param name="maxColor">最大色(ネガティブ止まり時は最小色)</param>
 		/// <param name="frame">1周 or ネガティブ片道のフレーム数</param>
 		/// <param name="bLoop">ループするかどうか</param>
-		public void PlayAnim(Color nowColor, Color minColor, Color maxColor, int frame, bool bLoop)
+		public void PlayAnim(Color nowColor, Color minColor, Color maxColor, int frame, bool bLoop = false)
 		{
 			Reset();
 			

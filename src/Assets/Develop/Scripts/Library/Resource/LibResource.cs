@@ -277,6 +277,32 @@ namespace UnityLib
         }
 
         /// <summary>
+        /// 名前(パス可)でアセットを探す。未登録なら Resources から読み込む。
+        /// 同名の Texture2D と Sprite は要求された型で返す。無ければ null
+        /// </summary>
+        public void SearchAsset<T>(string name, out T asset) where T : UnityEngine.Object
+        {
+            string key = Path.GetFileName(name);
+            LibResourceData data;
+            if (!m_Dic.TryGetValue(key, out data) && LoadFromResource(name))
+            {
+                m_Dic.TryGetValue(key, out data);
+            }
+
+            UnityEngine.Object obj = data.ResObj;
+            if (typeof(T) == typeof(Sprite) && obj is Texture2D)
+            {
+                Texture2D tex = (Texture2D)obj;
+                obj = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS);
+            }
+            else if (typeof(T) == typeof(Texture2D) && obj is Sprite)
+            {
+                obj = ((Sprite)obj).texture;
+            }
+            asset = obj as T;
+        }
+
+        /// <summary>
         /// アセットバンドル名で削除
         /// </summary>
         /// <param name="assetBundleName">Asset bundle name.</param>

@@ -82,7 +82,7 @@ namespace UnityLib
         /// <param name="name">Name.</param>
         /// <param name="baseVolume">Base volume.</param>
         /// <param name="bLoop">If set to <c>true</c> b loop.</param>
-        public static int Play(string name, float baseVolume, bool bLoop, int delay)
+        public static int Play(string name, float baseVolume = 1.0f, bool bLoop = false, int delay = 0)
         {
             return I.PlayCore(name, baseVolume, bLoop, delay);
         }

@@ -31,7 +31,7 @@ namespace UnityLib
         /// <param name="maxScale">最大スケール値.</param>
         /// <param name="frame">１ループのフレーム数</param>
         /// <param name="bLoop">ループ再生を行うかどうか</param>
-        public void PlayAnim(Vector3 nowScale, Vector3 minScale, Vector3 maxScale, int frame, bool bLoop)
+        public void PlayAnim(Vector3 nowScale, Vector3 minScale, Vector3 maxScale, int frame, bool bLoop = false)
         {
             Reset();
 
