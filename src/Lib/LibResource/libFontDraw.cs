@@ -124,24 +124,26 @@ namespace UnityLib
 				}
 			}
 
+			// 基準位置に置き、文字はそこからの位置
+			m_RootObj.transform.localPosition = new Vector3(pos.x, pos.y, 0.0f);
 			float unit = GameManager.BASE_SPRITE_PIXEL_TO_UNITS;
 			float advance = (m_FontDic.m_FontWidth + m_Mergin.x) * scale.x / unit;
 			float lineHeight = (m_FontDic.m_FontHeight + m_Mergin.y) * scale.y / unit;
-			float y = pos.y - lineHeight * 0.5f;
+			float y = -lineHeight * 0.5f;
 			if (VALIGN == E_VALIGN.MIDDLE)
 			{
-				y = pos.y + lineHeight * (lines.Count - 1) * 0.5f;
+				y = lineHeight * (lines.Count - 1) * 0.5f;
 			}
 			else if (VALIGN == E_VALIGN.BOTTOM)
 			{
-				y = pos.y + lineHeight * (lines.Count - 0.5f);
+				y = lineHeight * (lines.Count - 0.5f);
 			}
 
 			string shown = "";
 			for (int l = 0; l < lines.Count; l++)
 			{
 				float width = advance * lines[l].Count;
-				float x = pos.x + advance * 0.5f;
+				float x = advance * 0.5f;
 				if (ALIGN == E_ALIGN.CENTER)
 				{
 					x -= width * 0.5f;
