@@ -5,16 +5,18 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Boots the game as the start does, on a save folder of its own, and runs the start's commands
+// Boots the game as the start does and runs the start's commands. The save folder is one for the test run
+// (libSaveLoad reads the path once): a fresh save unless the folder is handed back in to boot again on it.
 public sealed class Harness : IDisposable
 {
-	public readonly string SavePath;
+	private static readonly string SAVE_PATH = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	public readonly string SavePath = SAVE_PATH;
 	public readonly StringWriter Output = new StringWriter();
 
 	public Harness(string savePath = null)
 	{
-		SavePath = savePath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SavePath);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SAVE_PATH);
+		if (savePath == null && Directory.Exists(SAVE_PATH)) Directory.Delete(SAVE_PATH, true);
 		PlayerLoop.Reset();
 		GameData.Delete();
 		PlayerLoop.Output = Output;
