@@ -16,6 +16,8 @@ public sealed class Harness : IDisposable
 	public Harness(string savePath = null)
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SAVE_PATH);
+		// the game's server requests stay on this machine: a closed loopback port unless a test starts the server
+		if (Environment.GetEnvironmentVariable("http_proxy") == null) Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
 		if (savePath == null && Directory.Exists(SAVE_PATH)) Directory.Delete(SAVE_PATH, true);
 		PlayerLoop.Reset();
 		GameData.Delete();

@@ -1,7 +1,9 @@
-// Stand-in for Unity's WWW: real HTTP through .NET's HttpClient, which honours the http_proxy environment
-// variable (the setting that points the game's server addresses at the server stand-in on this machine).
+// Stand-in for Unity's WWW: real HTTP through .NET's HttpClient, sent through the proxy in the http_proxy environment
+// variable (the setting that points the game's server addresses at the server stand-in on this machine). The variable is
+// read at each request: .NET's own default proxy reads it once, at the first use of any HttpClient.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -9,7 +11,7 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { Proxy = new EnvProxy() }) { Timeout = TimeSpan.FromSeconds(30) };
 		private Task m_Task;
 		private string m_Text;
 		private string m_Error;
@@ -66,5 +68,14 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders { get { return isDone ? m_Headers : new Dictionary<string, string>(); } }
 
 		public void Dispose() { }
+
+		// http_proxy as it is now ("http://127.0.0.1:8080" or "127.0.0.1:8080"); unset: direct
+		private sealed class EnvProxy : IWebProxy
+		{
+			private static string Setting { get { return Environment.GetEnvironmentVariable("http_proxy"); } }
+			public ICredentials Credentials { get; set; }
+			public bool IsBypassed(Uri host) { return string.IsNullOrEmpty(Setting); }
+			public Uri GetProxy(Uri destination) { return new Uri(Setting.Contains("://") ? Setting : "http://" + Setting); }
+		}
 	}
 }
