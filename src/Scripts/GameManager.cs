@@ -175,6 +175,7 @@ public class GameManager : MonoBehaviour
 	void OnApplicationPause( bool pauseStatus )
 	{
 		if( pauseStatus ) SuspendBattle();
+		else if( BattleBehaviour.I != null ) GameData.I.SetFlag( GameData.E_FLAG.SUSPEND_BATTLE, false );	// 戻ったら続ける（終了時のセーブに残さない）
 	}
 
 	void OnApplicationQuit()
@@ -237,6 +238,8 @@ public class GameManager : MonoBehaviour
 		{
 			bTouchStart = false;
 		}
-		return hitNo >= 0 && hitNo == touchNo;
+		// 押した物の上か（重なった他の物が先に当たっても）
+		LibSprite touched = ( touchNo >= 0 && touchNo < sprites.Length ) ? sprites[touchNo] : null;
+		return touched != null && touched.m_GameObject != null && touched.m_GameObject.activeInHierarchy && touched.IsRectCheck( worldPos );
 	}
 }

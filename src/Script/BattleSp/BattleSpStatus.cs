@@ -409,6 +409,7 @@ public class BattleSpStatus
 				{
 					if (m_DamageReduction[i].bOne)
 					{
+						bDel = true;
 					}
 				}
 				else
