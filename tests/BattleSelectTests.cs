@@ -8,23 +8,7 @@ using Xunit;
 
 public class BattleSelectTests
 {
-	// A save past the tutorial with normal stages 1..open open (current = open), changed by set, booted into the menu top
-	private static Harness Boot(Action<GameData> set = null, int open = 12)
-	{
-		string path;
-		using (Harness h = new Harness())
-		{
-			path = h.SavePath;
-			GameData.I.SetFlag(GameData.E_FLAG.TUTORIAL, false);
-			for (int i = 1; i <= open; i++) GameData.I.SetStageOpenFlag(i, true, true);
-			GameData.I.m_CurrentNormalBattleStage = open;
-			if (set != null) set(GameData.I);
-			GameManager.I.SaveGame();
-		}
-		Harness b = new Harness(path);
-		b.Run("wait 400", "tap tex_title_02_0", "wait 150", "tap tex_title_bg", "wait 150");
-		return b;
-	}
+	private static Harness Boot(Action<GameData> set = null, int open = 12) { return Harness.Boot(set, open); }
 
 	// Normal battle all cleared (bonuses taken), technical floors 1..8 open
 	private static void AllClear(GameData g)
@@ -35,7 +19,7 @@ public class BattleSelectTests
 		g.SetVal(GameData.E_VAL.CURRENT_TECHNICAL_BATTLE_FLOOR, 8);
 	}
 
-	private static string Msg(int id) { return "text \"" + CmnMsgManager.I.GetMsg(id).Replace("\n", "\\n") + "\""; }
+	private static string Msg(int id) { return Harness.Msg(id); }
 
 	private static int Count(string screen, string prefix)
 	{

@@ -6,23 +6,7 @@ using Xunit;
 
 public class BattleTests
 {
-	// A save past the tutorial with normal stages 1..open open (current = open), changed by set, booted into the menu top
-	private static Harness Boot(Action<GameData> set = null, int open = 1)
-	{
-		string path;
-		using (Harness h = new Harness())
-		{
-			path = h.SavePath;
-			GameData.I.SetFlag(GameData.E_FLAG.TUTORIAL, false);
-			for (int i = 1; i <= open; i++) GameData.I.SetStageOpenFlag(i, true, true);
-			GameData.I.m_CurrentNormalBattleStage = open;
-			if (set != null) set(GameData.I);
-			GameManager.I.SaveGame();
-		}
-		Harness b = new Harness(path);
-		b.Run("wait 400", "tap tex_title_02_0", "wait 150", "tap tex_title_bg", "wait 150");
-		return b;
-	}
+	private static Harness Boot(Action<GameData> set = null, int open = 1) { return Harness.Boot(set, open); }
 
 	private static string State() { return BattleBehaviour.I.GetType().GetField("m_State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BattleBehaviour.I).ToString(); }
 
@@ -33,7 +17,7 @@ public class BattleTests
 		Assert.Equal(state, State());
 	}
 
-	private static string Msg(int id) { return "text \"" + CmnMsgManager.I.GetMsg(id).Replace("\n", "\\n") + "\""; }
+	private static string Msg(int id) { return Harness.Msg(id); }
 
 	private static string Lives()
 	{

@@ -26,6 +26,27 @@ public sealed class Harness : IDisposable
 		PlayerLoop.Start("title");
 	}
 
+	// A save past the tutorial with normal stages 1..open open (current = open), changed by set, booted into the menu top
+	public static Harness Boot(Action<GameData> set, int open)
+	{
+		string path;
+		using (Harness h = new Harness())
+		{
+			path = h.SavePath;
+			GameData.I.SetFlag(GameData.E_FLAG.TUTORIAL, false);
+			for (int i = 1; i <= open; i++) GameData.I.SetStageOpenFlag(i, true, true);
+			GameData.I.m_CurrentNormalBattleStage = open;
+			if (set != null) set(GameData.I);
+			GameManager.I.SaveGame();
+		}
+		Harness b = new Harness(path);
+		b.Run("wait 400", "tap tex_title_02_0", "wait 150", "tap tex_title_bg", "wait 150");
+		return b;
+	}
+
+	// A message as the listing prints its text
+	public static string Msg(int id) { return "text \"" + CmnMsgManager.I.GetMsg(id).Replace("\n", "\\n") + "\""; }
+
 	public void Run(params string[] lines)
 	{
 		foreach (string line in lines) Commands.Run(line);
