@@ -213,8 +213,7 @@ public class GameManager : MonoBehaviour
 		int hitNo = -1;
 		for( int i = 0; i < sprites.Length && hitNo < 0; i++ )
 		{
-			if( sprites[i] != null && sprites[i].m_GameObject != null
-				&& sprites[i].m_GameObject.activeInHierarchy && sprites[i].IsRectCheck( worldPos ) )
+			if( IsTouchSprite( sprites[i], worldPos ) )
 			{
 				hitNo = i;
 			}
@@ -239,7 +238,11 @@ public class GameManager : MonoBehaviour
 			bTouchStart = false;
 		}
 		// 押した物の上か（重なった他の物が先に当たっても）
-		LibSprite touched = ( touchNo >= 0 && touchNo < sprites.Length ) ? sprites[touchNo] : null;
-		return touched != null && touched.m_GameObject != null && touched.m_GameObject.activeInHierarchy && touched.IsRectCheck( worldPos );
+		return touchNo >= 0 && touchNo < sprites.Length && IsTouchSprite( sprites[touchNo], worldPos );
+	}
+
+	private static bool IsTouchSprite( LibSprite sprite, Vector2 worldPos )
+	{
+		return sprite != null && sprite.m_GameObject != null && sprite.m_GameObject.activeInHierarchy && sprite.IsRectCheck( worldPos );
 	}
 }
