@@ -62,10 +62,20 @@ public class GacyaTests
 	{
 		using (Harness h = new Harness())
 		{
-			GameData.I.SetVal(GameData.E_VAL.TUTORIAL_STEP, 4);
-			GameData.I.AddMoney((ulong)(GacyaPlay.NORMAL_1_GACYA_MONEY + GacyaPlay.RARE_GACYA_MONEY), true);
+			// a new game: name, starter party and the first battle, whose gold is all there is
 			ToMenu(h);
-			h.Run("tap tex_dialog_button_00", "wait 30", "tap tex_common_top_gacya_button", "wait 40");
+			h.Run("tap tex_menu_00_name_input_field", "type Taro", "tap tex_common_decision_button", "wait 20", "tap tex_dialog_button_00#1", "wait 60",
+			      "tap tex_dialog_button_00", "wait 20", "tap tex_common_decision_button", "wait 20", "tap tex_dialog_button_00#1", "wait 60",
+			      "tap tex_dialog_button_00", "wait 30", "tap tex_common_top_battle_button", "wait 30", "tap tex_common_normal_battle_button", "wait 30",
+			      "tap tex_menu_00_n_btl_area_1_icon", "wait 30", "tap tex_dialog_button_00", "wait 30", "tap tex_common_vs_button_00", "wait 100");
+			for (int i = 0; i < 5; i++) h.Run("tap tex_dialog_button_00", "wait 30");
+			for (int i = 0; i < 300 && !h.Screen().Contains("sprite tex_btl_win"); i++) h.Run("wait 30");
+			h.Run("wait 60", "tap 0 0", "wait 30", "tap tex_dialog_button_00", "wait 30", "tap tex_dialog_button_00", "wait 30", "tap tex_common_close_button", "wait 120");
+			for (int i = 0; i < 3; i++) h.Run("tap tex_dialog_button_00", "wait 30");
+			h.Run("tap tex_common_return_button", "wait 40", "tap tex_common_return_button", "wait 40", "tap tex_dialog_button_00", "wait 30");
+			Assert.Equal(4, GameData.I.GetVal(GameData.E_VAL.TUTORIAL_STEP));
+			Assert.Equal(200UL, GameData.I.GetMoney());
+			h.Run("tap tex_common_top_gacya_button", "wait 40");
 			Assert.Matches(@"tutorial_arrow \(-3\.\d+, 1\.46\)", h.Screen());
 
 			// only the normal gacha answers
@@ -80,7 +90,7 @@ public class GacyaTests
 			      "tap tex_dialog_button_00", "wait 100", "tap tex_common_close_button", "wait 30");
 			Assert.Equal(6, GameData.I.GetVal(GameData.E_VAL.TUTORIAL_STEP));
 			Assert.True(GameData.I.IsUnitOpenFlag(GameData.I.GetVal(GameData.E_VAL.TUTORIAL_RARE_GACYA_UNIT_ID)));
-			Assert.Equal(0UL, GameData.I.GetMoney());
+			Assert.Equal(100UL, GameData.I.GetMoney());
 
 			h.Run("tap tex_common_return_button", "wait 60");
 			Assert.Contains("手に入れたユニットを", h.Screen());

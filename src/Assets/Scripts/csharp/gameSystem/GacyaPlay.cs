@@ -619,6 +619,7 @@ public sealed class GacyaPlay
 		// チュートリアル  ノーマルガチャ→5  レアガチャ→6
 		if (TutorialStep() == 4) {
 			GameData.I.SetVal(GameData.E_VAL.TUTORIAL_STEP, 5);
+			GameData.I.AddMoney((ulong)RARE_GACYA_MONEY, true);	// チュートリアルのレアガチャ分
 		}
 		else if (TutorialStep() == 5) {
 			GameData.I.SetVal(GameData.E_VAL.TUTORIAL_STEP, 6);
