@@ -129,15 +129,15 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void QuitDuringTheBattleResumesItAtThatTurnOnTheNextStart()
+	public void QuitDuringAReplayedStageResumesItAtThatTurnOnTheNextStart()
 	{
 		string path, lives;
 		int turn;
-		using (Harness h = Boot())
+		using (Harness h = Boot(null, 2))
 		{
 			path = h.SavePath;
 			h.Run(TO_NORMAL);
-			h.Run("tap tex_menu_00_n_btl_area_1_icon", "wait 30", "tap tex_common_vs_button_00", "wait 40");
+			h.Run("tap tex_menu_00_n_btl_area_1_icon#1", "wait 30", "tap tex_common_vs_button_00", "wait 40");
 			while (BattleBehaviour.I.TURN < 4) h.Run("wait 10");
 			h.Run("pause");		// to the background and back: saved, and the battle goes on
 			Assert.False(GameData.I.IsFlag(GameData.E_FLAG.SUSPEND_BATTLE));
@@ -154,7 +154,12 @@ public class BattleTests
 			Assert.Equal(turn, BattleBehaviour.I.TURN);
 			Assert.Equal(lives, Lives());
 			Assert.False(GameData.I.IsFlag(GameData.E_FLAG.SUSPEND_BATTLE));
+			Assert.Contains("text \"01\" (-1.65, 2.88)", h.Screen());	// stage 1, not the current stage
 			RunTo(h, "WIN_PLAYER");
+			h.Run("tap 0 0", "wait 20", "tap tex_common_close_button", "wait 120");
+			Assert.Equal(2, GameData.I.m_CurrentNormalBattleStage);
+			Assert.False(GameData.I.IsStageOpenFlag(3, true));
+			Assert.Contains("sprite tex_menu_00_n_btl_current_icon (-0.89, 0.68)", h.Screen());	// back on the map
 		}
 	}
 

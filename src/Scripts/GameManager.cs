@@ -73,6 +73,17 @@ public class GameManager : MonoBehaviour
 
 		m_StageNo = GameData.I.m_CurrentNormalBattleStage;
 		m_TechnicalStageNo = GameData.I.GetVal( GameData.E_VAL.CURRENT_TECHNICAL_BATTLE_FLOOR );
+
+		// 中断したバトルのステージ・階層とルール、戻り先
+		if( GameData.I.IsFlag( GameData.E_FLAG.SUSPEND_BATTLE ) && GameData.I.m_SuspendBattleInfo != null )
+		{
+			Dictionary<string, object> info = (Dictionary<string, object>)MiniJSON.Json.Deserialize( GameData.I.m_SuspendBattleInfo );
+			m_StageNo = int.Parse( info["stageNo"].ToString() );
+			m_TechnicalStageNo = int.Parse( info["technicalStageNo"].ToString() );
+			m_BattleTurnLimited = int.Parse( info["turnLimited"].ToString() );
+			m_bPlayerSkillForbidden = (bool)info["skillForbidden"];
+			m_MenuReturnPos = (E_MENU_RETURN_POS)int.Parse( info["menuReturnPos"].ToString() );
+		}
 	}
 
 	/// <summary>シーン切り替え</summary>
@@ -189,6 +200,13 @@ public class GameManager : MonoBehaviour
 		{
 			return;
 		}
+		Dictionary<string, object> info = (Dictionary<string, object>)MiniJSON.Json.Deserialize( GameData.I.m_SuspendBattleInfo );
+		info["stageNo"] = m_StageNo;
+		info["technicalStageNo"] = m_TechnicalStageNo;
+		info["turnLimited"] = m_BattleTurnLimited;
+		info["skillForbidden"] = m_bPlayerSkillForbidden;
+		info["menuReturnPos"] = (int)m_MenuReturnPos;
+		GameData.I.m_SuspendBattleInfo = MiniJSON.Json.Serialize( info );
 		GameData.I.SetFlag( GameData.E_FLAG.SUSPEND_BATTLE, true );
 		SaveGame();
 	}
