@@ -206,6 +206,10 @@ public class MatchingTests
 				Assert.Contains("text \"2\" (3.76, 1.99)", page2);
 				Assert.DoesNotContain("Ｐ2\"", page2);
 				s.Logged("GET server-a.example /users/myranking 200 userId=A no 12");
+
+				// a second visit draws its rows again
+				h.Run("tap tex_common_return_button", "wait 60", NORMAL, "wait 60");
+				Assert.Contains("text \"アリス\" (-1.40, 1.17)", h.Screen());
 			}
 		}
 	}
@@ -303,6 +307,8 @@ public class MatchingTests
 				Assert.Equal("menu", PlayerLoop.SceneName);
 				Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.MATCHING_WIN_SEND_RSV_COUNT));
 				s.Logged("GET server-a.example /user_battles/win 200 userId=A rate 1510");
+				Assert.Contains("sprite tex_common_ranking_button", h.Screen());	// back on the battle select, faded in
+				Assert.DoesNotContain("sprite tex_dot", h.Screen());
 			}
 			using (Harness b = Player("B", "ボブ", weak))
 			{

@@ -30,9 +30,9 @@ public class GameManager : MonoBehaviour
 		BATTLE_SELECT,
 		NORMAL_BATTLE,
 		TECHNICAL_BATTLE,
-		MATCHING_BATTLE,
 
 		NORMAL_BATTE = NORMAL_BATTLE,
+		MATCHING_BATTLE = BATTLE_SELECT,
 	}
 
 	private static GameManager s_instance = null;

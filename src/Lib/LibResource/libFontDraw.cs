@@ -80,7 +80,7 @@ namespace UnityLib
 
 		public void SetText(string text, Vector2 pos)
 		{
-			SetText(text, pos, m_Color, new Vector2(1.0f, 1.0f));
+			SetText(text, pos, Color.white, new Vector2(1.0f, 1.0f));
 		}
 
 		public void SetText(string text, Vector2 pos, Color color, Vector2 scale)
@@ -203,6 +203,7 @@ namespace UnityLib
 				if (m_ColorAnim.StopAnim == false)
 				{
 					SetColor(m_ColorAnim.CalcNowColor());
+					m_ColorAnim.StopAnim = m_ColorAnim.IsEndAnim;	// 終わったアニメは後の色を上書きしない
 				}
 			}
 		}
