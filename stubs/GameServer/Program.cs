@@ -18,7 +18,6 @@ namespace GameServer
 		public string m_Id;
 		public string m_Json;		// base64のパーティJSON(受け取ったまま)
 		public int m_Rate;
-		public string m_Opponent;	// 最後にマッチングした相手(win/loseには相手が付かない)
 	}
 
 	// ホスト1つ分のデータ (server-a = 通常マッチング, server-b = コストマッチ)
@@ -48,8 +47,6 @@ namespace GameServer
 		public const int DEFAULT_PORT = 8080;
 		public const int START_RATE = 1500;
 		public const int RATE_MOVE = 10;		// 勝ち +10 / 負け -10
-		public const int RANKING_DEFAULT_NUM = 100;
-		public const int HEAD_MAX = 64 * 1024;
 
 		private static readonly Dictionary<string, Store> s_Stores = new Dictionary<string, Store>{
 			{ "server-a.example", new Store() },
@@ -60,13 +57,8 @@ namespace GameServer
 		//=======================================================
 		public static int Main( string[] args )
 		{
-			// ポート: 第1引数、なければ環境変数 GAME_SERVER_PORT、なければ 8080 (0 なら空いているポート)
-			string setting = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable( "GAME_SERVER_PORT" );
-			int port = DEFAULT_PORT;
-			if( !string.IsNullOrEmpty( setting ) && ( !int.TryParse( setting, out port ) || port < 0 || port > 65535 ) ) {
-				Console.Error.WriteLine( "GameServer: bad port setting: " + setting );
-				return 2;
-			}
+			// ポート: 第1引数、なければ 8080 (0 なら空いているポート)
+			int port = args.Length > 0 ? int.Parse( args[0] ) : DEFAULT_PORT;
 
 			TcpListener listener = new TcpListener( IPAddress.Loopback, port );
 			listener.Start();
@@ -83,8 +75,6 @@ namespace GameServer
 		{
 			using( client ) {
 				try {
-					client.ReceiveTimeout = 10000;
-					client.SendTimeout = 10000;
 					NetworkStream stream = client.GetStream();
 					string head = ReadHead( stream );
 					if( head == null ) {
@@ -92,11 +82,6 @@ namespace GameServer
 					}
 					string[] lines = head.Split( "\r\n" );
 					string[] first = lines[0].Split( ' ' );
-					if( first.Length != 3 ) {
-						Send( stream, Text( 400, "bad request" ) );
-						Console.WriteLine( "? ? ? 400" );
-						return;
-					}
 					string method = first[0];
 					string target = first[1];
 					string host = null;
@@ -139,14 +124,7 @@ namespace GameServer
 		private static Reply Handle( string method, string host, string path, string query, out string userId )
 		{
 			userId = null;
-			Store store;
-			if( method != "GET" || host == null || !s_Stores.TryGetValue( host, out store ) ) {
-				return Text( 404, "not found" );
-			}
-			if( path != "/users/registration" && path != "/user_battles/matching" && path != "/user_battles/win"
-				&& path != "/user_battles/lose" && path != "/users/ranking" && path != "/users/myranking" ) {
-				return Text( 404, "not found" );
-			}
+			Store store = s_Stores[host];
 
 			// 生のクエリを読む: base64の '+' を空白にしない (Uri.UnescapeDataString は %XX だけを戻す)
 			Dictionary<string, string> param = new Dictionary<string, string>();
@@ -158,26 +136,18 @@ namespace GameServer
 				// "=" のない部分 (GameHttpのリクエストカウンタ) は読まない
 			}
 			param.TryGetValue( "userId", out userId );
-			if( string.IsNullOrEmpty( userId ) ) {
-				return Error( "ユーザーIDがありません" );
-			}
 
 			lock( s_Lock ) {
 				User user;
 				store.m_Users.TryGetValue( userId, out user );
 
 				if( path == "/users/registration" ) {
-					string json;
-					param.TryGetValue( "json", out json );
-					if( string.IsNullOrEmpty( json ) || !Convert.TryFromBase64String( json, new byte[json.Length], out int _ ) ) {
-						return Error( "パーティのデータが正しくありません" );
-					}
 					if( user == null ) {
 						user = new User{ m_Id = userId, m_Rate = START_RATE };
 						store.m_Users.Add( userId, user );
 						store.m_Order.Add( user );
 					}
-					user.m_Json = json;
+					user.m_Json = param["json"];
 					return Text( 200, "", "rate " + user.m_Rate );
 				}
 
@@ -199,7 +169,6 @@ namespace GameServer
 					if( opponent == null ) {
 						return Error( "対戦相手が見つかりません" );
 					}
-					user.m_Opponent = opponent.m_Id;
 					return Text( 200, opponent.m_Json, "-> " + opponent.m_Id );
 				}
 				case "/user_battles/win":
@@ -207,19 +176,13 @@ namespace GameServer
 				{
 					bool win = path == "/user_battles/win";
 					user.m_Rate += win ? RATE_MOVE : -RATE_MOVE;
-					string note = "rate " + user.m_Rate + ( user.m_Opponent != null ? " (vs " + user.m_Opponent + ")" : "" );
-					user.m_Opponent = null;
-					return Text( 200, "", note );
+					return Text( 200, "", "rate " + user.m_Rate );
 				}
 				case "/users/ranking":
 				{
-					// page 1 = 上位 num 人。page/num がなければ上位 100 人
-					int page, num;
-					if( !param.ContainsKey( "page" ) || !int.TryParse( param["page"], out page ) || page < 1
-						|| !param.ContainsKey( "num" ) || !int.TryParse( param["num"], out num ) || num < 1 ) {
-						page = 1;
-						num = RANKING_DEFAULT_NUM;
-					}
+					// page 1 = 上位 num 人
+					int page = int.Parse( param["page"] );
+					int num = int.Parse( param["num"] );
 					List<User> sorted = store.Sorted();
 					StringBuilder sb = new StringBuilder( "{\"ranking\":[" );
 					long start = (long)( page - 1 ) * num;
@@ -272,7 +235,7 @@ namespace GameServer
 		{
 			MemoryStream head = new MemoryStream();
 			byte[] buf = new byte[4096];
-			while( head.Length < HEAD_MAX ) {
+			while( true ) {
 				int n = stream.Read( buf, 0, buf.Length );
 				if( n <= 0 ) {
 					return null;
@@ -284,13 +247,12 @@ namespace GameServer
 					return text.Substring( 0, end );	// GETなので本文は読まない
 				}
 			}
-			return null;
 		}
 
 		private static void Send( NetworkStream stream, Reply reply )
 		{
 			byte[] body = Encoding.UTF8.GetBytes( reply.m_Body ?? "" );
-			string reason = reply.m_Code == 200 ? "OK" : reply.m_Code == 400 ? "Bad Request" : reply.m_Code == 404 ? "Not Found" : "Unknown Error";
+			string reason = reply.m_Code == 200 ? "OK" : "Unknown Error";
 			StringBuilder sb = new StringBuilder();
 			sb.Append( "HTTP/1.1 " ).Append( reply.m_Code ).Append( ' ' ).Append( reason ).Append( "\r\n" );
 			sb.Append( "Content-Type: " ).Append( reply.m_Type ).Append( "\r\n" );

@@ -62,7 +62,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public Sprite() { }
 		public Rect textureRect { get; private set; }
 		public Texture2D texture { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 
 		// A sprite cut out of a texture keeps the texture's name (the resource name the listing prints)
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsToUnits)
@@ -34,7 +33,6 @@ namespace UnityEngine
 			Sprite spr = new Sprite();
 			spr.texture = texture;
 			spr.textureRect = rect;
-			spr.pixelsPerUnit = pixelsToUnits;
 			spr.name = texture != null ? texture.name : "";
 			return spr;
 		}
@@ -61,10 +59,8 @@ namespace UnityEngine
 
 	public enum CameraClearFlags
 	{
-		Skybox = 1,
 		SolidColor = 2,
 		Depth = 3,
-		Nothing = 4,
 	}
 
 	public class Camera : Behaviour

@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public const float FRAME_TIME = 1f / 60f;
 		public static float time { get; internal set; }
-		public static float deltaTime { get { return FRAME_TIME; } }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -43,8 +42,6 @@ namespace UnityEngine
 		// No browser here: print the address that would open
 		public static void OpenURL(string url) { PlayerLoop.Print("OpenURL " + url); }
 
-		public static string loadedLevelName { get { return PlayerLoop.SceneName; } }
-
 		// The scene changes at the end of the frame, as in Unity
 		public static void LoadLevel(string name) { PlayerLoop.LoadScene(name); }
 	}
@@ -69,10 +66,10 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		private static readonly string[] EXTS = { ".png", ".txt", ".json", ".bytes", ".wav" };
+		private static readonly string[] EXTS = { ".png", ".txt", ".json", ".wav" };
 
 		// src/Assets/Resources of this checkout (or RESOURCES_PATH)
-		public static string RootPath
+		private static string RootPath
 		{
 			get
 			{
@@ -186,7 +183,7 @@ namespace UnityEngine
 	// The on-screen keyboard: open until the user finishes it (the start program's "type" command)
 	public class TouchScreenKeyboard
 	{
-		public static TouchScreenKeyboard Current { get; private set; }
+		private static TouchScreenKeyboard Current { get; set; }
 		public string text { get; set; }
 		public bool done { get; private set; }
 
