@@ -26,11 +26,6 @@ public class BattleSelectTests
 		return Array.FindAll(screen.Split('\n'), l => l.StartsWith(prefix)).Length;
 	}
 
-	private static Color VsColor()
-	{
-		return ((SpriteRenderer)PlayerLoop.Visible().Find(d => d.Name == "tex_common_vs_button_00").Renderer).color;
-	}
-
 	private static object Field(object obj, string name)
 	{
 		return obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(obj);
@@ -242,14 +237,14 @@ public class BattleSelectTests
 
 			h.Run("tap tex_menu_00_t_btl_area_icon_01#3", "wait 30");	// floor 3: 4 units at most
 			Assert.Contains("text \"試練の塔３Ｆ\"", h.Screen());
-			Assert.Equal(MatchingRanking.TAB_DISABLE_COL, VsColor());
+			Assert.DoesNotContain("sprite tex_common_vs_button_01", h.Screen());	// greyed: the VS button does not blink
 			h.Run("tap tex_common_vs_button_00", "wait 40");
 			Assert.Equal("menu", PlayerLoop.SceneName);
 
 			h.Run("tap tex_common_limited_button", "wait 30");
 			Assert.Contains(Msg(303), h.Screen());
 			h.Run("tap tex_dialog_button_00", "wait 30", "drag tex_card_unit_010 tex_formation_hazusu_icon", "wait 10");
-			Assert.Equal(Color.white, VsColor());
+			Assert.Contains("sprite tex_common_vs_button_01", h.Screen());
 
 			h.Run("tap tex_common_vs_button_00", "wait 40");
 			Assert.Equal("battle", PlayerLoop.SceneName);
