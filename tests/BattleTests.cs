@@ -327,6 +327,120 @@ public class BattleTests
 		}
 	}
 
+	// Runs frame by frame until the condition holds (at most 20000 frames)
+	private static void Until(Harness h, Func<bool> done)
+	{
+		for (int i = 0; i < 20000 && !done(); i++) h.Run("wait 1");
+		Assert.True(done());
+	}
+
+	[Fact]
+	public void AFallenUnitWithRebirthStandsAgainWithItsRebirthLifeOnce()
+	{
+		// enemy 騎兵 at its top level: on reaching the front column it always takes 不屈の突撃 (once, 30+3x8% life, ATK +20%)
+		using (Harness h = Battle("{\"list\":[{\"id\":0,\"row\":0,\"form\":0}]}", "{\"list\":[{\"id\":8,\"row\":0,\"form\":0,\"skillLv\":9}]}"))
+		{
+			Party enemy = BattlePartyMng.I.m_Party[1];
+			Until(h, () => enemy.m_SpStatus[0].GetRebirthValue() > 0);
+			enemy.m_Param[0].NowLife = 1;
+			Until(h, () => enemy.m_Param[0].NowLife != 1);
+			Assert.Equal((int)(enemy.m_Param[0].MaxLife * 54 / 100f + 0.5f), enemy.m_Param[0].NowLife);
+			Assert.Equal(0, enemy.m_SpStatus[0].GetRebirthValue());
+			Assert.Equal(20, enemy.m_SpStatus[0].GetTotalBuffDebuff(BattleSpStatus.E_PARTS.ATK, true, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE));
+			h.Run("wait 60");
+			Assert.Contains("sprite tex_unit_unit_008", h.Screen());
+
+			enemy.m_Param[0].NowLife = 1;
+			RunTo(h, "WIN_PLAYER");		// the second fall is for good
+		}
+	}
+
+	[Fact]
+	public void AProtectedUnitsAttackerHitsItsLivingProtectorInstead()
+	{
+		// enemy 蒼き覇王 (row 1) at its top level always covers itself and the rows beside it for three turns
+		using (Harness h = Battle(PLAYER, "{\"list\":[{\"id\":27,\"row\":1,\"form\":0,\"skillLv\":5},{\"id\":3,\"row\":0,\"form\":0,\"skillLv\":1},{\"id\":10,\"row\":3,\"form\":0,\"skillLv\":1}]}"))
+		{
+			Party enemy = BattlePartyMng.I.m_Party[1];
+			Until(h, () => enemy.m_SpStatus[1].GetProtectChaNo() == 0);
+			Assert.Equal("0", Hit(0));		// meant for row 0
+			Assert.Equal("2", Hit(3));		// row 3 is not beside it
+			enemy.m_Param[0].NowLife = 0;
+			Assert.Equal("1", Hit(0));
+		}
+	}
+
+	[Fact]
+	public void HealsAddTheHealSupport()
+	{
+		using (Harness h = Battle(PLAYER, ENEMY))
+		{
+			Party player = BattlePartyMng.I.m_Party[0];
+			player.m_Param[0].NowLife = 100;
+			player.m_SpStatus[0].AddHeal(50, 2);
+			player.m_SpStatus[0].SetHealSupport(30, 2);
+			player.HealCalc();
+			Assert.Equal(180, player.m_Param[0].NowLife);
+		}
+	}
+
+	[Fact]
+	public void AForbiddenAttackHoldsUntilThePartyIsDownToItsCount()
+	{
+		using (Harness h = Battle(PLAYER, ENEMY))
+		{
+			Party enemy = BattlePartyMng.I.m_Party[1];
+			bool bShort = false;
+			enemy.m_Unit[0].m_Column = 0;
+			Assert.True(enemy.IsAttackPossible(ref bShort, false));
+			enemy.m_SpStatus[0].AddForbiddenAttack(2, BattleSpStatus.EVER_TURN);
+			Assert.False(enemy.IsAttackPossible(ref bShort, false));
+			enemy.TurnEndUpdate();
+			Assert.False(enemy.IsAttackPossible(ref bShort, false));	// three left
+			enemy.m_Param[2].NowLife = 0;
+			enemy.TurnEndUpdate();
+			Assert.True(enemy.IsAttackPossible(ref bShort, false));
+		}
+	}
+
+	[Fact]
+	public void TheShieldThatCostsDefenceCutsDamageForItsTurnsThenTheDelayedDebuffStarts()
+	{
+		// enemy 聖騎士 at its top level always takes 捨て身の盾 at the battle start: 40+3x6% less damage for 3 turns, then DEF -20%
+		using (Harness h = Battle(PLAYER, "{\"list\":[{\"id\":18,\"row\":0,\"form\":0,\"skillLv\":7}]}"))
+		{
+			Party enemy = BattlePartyMng.I.m_Party[1];
+			BattleSpStatus sp = enemy.m_SpStatus[0];
+			Func<int> cut = () => sp.GetDamageReduction(global::Unit.E_UNIT_CTG.SHORT, 100, SkillParam.E_VAL.NONE);
+			Func<int> def = () => sp.GetTotalBuffDebuff(BattleSpStatus.E_PARTS.DEF, true, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE);
+			Until(h, () => cut() > 0);
+			Assert.Equal(new[] { 58, 0 }, new[] { cut(), def() });
+			enemy.TurnEndUpdate();
+			enemy.TurnEndUpdate();
+			Assert.Equal(new[] { 58, 0 }, new[] { cut(), def() });
+			enemy.TurnEndUpdate();
+			Assert.Equal(new[] { 0, -20 }, new[] { cut(), def() });
+		}
+	}
+
+	[Fact]
+	public void BothSidesAttacksOfATurnLandEvenFromAUnitThatFalls()
+	{
+		using (Harness h = Battle(PLAYER, ENEMY))
+		{
+			Party player = BattlePartyMng.I.m_Party[0], enemy = BattlePartyMng.I.m_Party[1];
+			player.m_Unit[0].m_Column = enemy.m_Unit[0].m_Column = 0;
+			enemy.m_Param[0].NowLife = 1;
+			int life = player.m_Param[0].NowLife;
+			player.Attack();
+			enemy.Attack();
+			player.DamageCalc();	// party 0 first: the enemy front unit falls
+			enemy.DamageCalc();
+			Assert.False(enemy.IsExistCha(0));
+			Assert.True(player.m_Param[0].NowLife < life);
+		}
+	}
+
 	[Fact]
 	public void IsBattleEndLosesOnADoubleWipeAndAtTheTurnLimit()
 	{

@@ -603,6 +603,12 @@ public class BattlePartyMng
 		}
 
 
+		// 攻撃対象をかばうユニットがいればそちらへ
+		if( attackTgt != -1 && trgParty.IsExistCha( trgParty.m_SpStatus[attackTgt].GetProtectChaNo() ) )
+		{
+			attackTgt = trgParty.m_SpStatus[attackTgt].GetProtectChaNo();
+		}
+
 		// 貫通するかチェック
 		if( true == bSearch )
 		{

@@ -367,10 +367,16 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( !m_bAttack[i] || !IsExistCha( i ) ) continue;
+			if( !m_bAttack[i] ) continue;
 			int sent = m_NowTurnSendDamage[i];
+			int critical = m_NowturnCriticalDamage[i];
 			BattlePartyMng.I.SendDamage( m_Side, i );
 			m_AttackHeal[i] += m_SpStatus[i].GetAddAttackHeal( SkillParam.E_VAL.NONE, m_NowTurnSendDamage[i] - sent );
+			if( m_NowturnCriticalDamage[i] > critical )
+			{
+				// クリティカルで与えたダメージからの回復
+				m_AttackHeal[i] += m_SpStatus[i].GetAddAttackHeal( SkillParam.E_VAL.CRITICAL_DAMAGE, m_NowturnCriticalDamage[i] - critical );
+			}
 		}
 	}
 
@@ -391,6 +397,10 @@ public class Party
 				  : bResist ? BattleBehaviour.E_BATTLE_SPRITE.UI_RESIST : BattleBehaviour.E_BATTLE_SPRITE.NONE;
 		disp.bDead = LifeDown( targetNo, damage );
 		m_NumList[targetNo].Add( disp );
+		if( disp.bDead && Rebirth( targetNo ) )
+		{
+			disp.bDead = false;
+		}
 
 		BattlePartyMng.I.m_bDamageSe = true;
 		if( bCritical ) BattlePartyMng.I.m_bCriticalSe = true;
@@ -402,6 +412,28 @@ public class Party
 		if( !IsExistCha( no ) ) return false;
 		m_Param[no].NowLife = System.Math.Max( 0, m_Param[no].NowLife - damage );
 		return !IsExistCha( no );
+	}
+
+	/// <summary>倒れたユニットが復活の値（最大ライフの％）で立ち上がる。回数制なら1回減り、復活時のバフ・デバフが付く</summary>
+	private bool Rebirth( int no )
+	{
+		BattleSpStatus sp = m_SpStatus[no];
+		int rebirth = sp.GetRebirthValue();
+		if( rebirth <= 0 )
+		{
+			return false;
+		}
+		bool bBuff = false;
+		BattleSpStatus.E_PARTS parts = BattleSpStatus.E_PARTS.MAX;
+		int buffVal = 0;
+		if( sp.GetRebirthBuffDebuff( ref bBuff, ref parts, ref buffVal ) )
+		{
+			sp.ClrBuffDebuff( !bBuff, parts );
+			sp.AddBuffDebuff( bBuff, parts, true, buffVal, BattleSpStatus.EVER_TURN, SkillParam.E_VAL.NONE );
+		}
+		sp.SubRebirth( true );
+		Heal( no, (int)( m_Param[no].MaxLife * rebirth / 100f + 0.5f ) );
+		return true;
 	}
 
 	private void Heal( int no, int val )
@@ -445,7 +477,10 @@ public class Party
 		{
 			int heal = GetHealValue( i );
 			m_AttackHeal[i] = 0;
-			if( heal > 0 ) Heal( i, heal );
+			if( heal > 0 )
+			{
+				Heal( i, heal + m_SpStatus[i].GetHealSupportVal() );
+			}
 		}
 	}
 
@@ -470,6 +505,10 @@ public class Party
 			disp.mark = BattleBehaviour.E_BATTLE_SPRITE.NONE;
 			disp.bDead = LifeDown( i, damage );
 			m_NumList[i].Add( disp );
+			if( disp.bDead && Rebirth( i ) )
+			{
+				disp.bDead = false;
+			}
 		}
 	}
 
@@ -553,7 +592,7 @@ public class Party
 		foreach( int[] tgt in CalcSkillTarget( no, skill ) )
 		{
 			Party party = parties[tgt[0]];
-			party.SkillEffect( tgt[1], skill, m_Unit[no].m_SkillLv );
+			party.SkillEffect( tgt[1], skill, m_Unit[no].m_SkillLv, no );
 			PlayEffect( party.m_StatusEff[tgt[1]], bDown ? BattleBehaviour.E_ANIM_CLIP.DOWN_EFFECT : BattleBehaviour.E_ANIM_CLIP.UP_EFFECT );
 			int str = GetStringEffectNo( skill );
 			if( str >= 0 )
@@ -628,9 +667,9 @@ public class Party
 		case SkillParam.E_RANGE.MIDDLE_OTHER_RANDOM:return param.Ctg != Unit.E_UNIT_CTG.MIDDLE;
 		case SkillParam.E_RANGE.LONG_OTHER_RANDOM:	return param.Ctg != Unit.E_UNIT_CTG.LONG;
 		case SkillParam.E_RANGE.MY_FRONT:
-		case SkillParam.E_RANGE.MY_STRAIGHT_LINE:
-		case SkillParam.E_RANGE.MY_EQUAL_LINE:		return unit.m_Row == me.m_Row;
-		case SkillParam.E_RANGE.MY_OTHER_LINE:		return unit.m_Row != me.m_Row;
+		case SkillParam.E_RANGE.MY_STRAIGHT_LINE:	return unit.m_Row == me.m_Row;
+		case SkillParam.E_RANGE.MY_EQUAL_LINE:		return unit.m_UnitForm == me.m_UnitForm;
+		case SkillParam.E_RANGE.MY_OTHER_LINE:		return unit.m_UnitForm != me.m_UnitForm;
 		case SkillParam.E_RANGE.FRONT_LINE:			return unit.m_UnitForm == E_UNIT_FORM.FRONT;
 		case SkillParam.E_RANGE.BACK_LINE:			return unit.m_UnitForm == E_UNIT_FORM.BACK;
 		case SkillParam.E_RANGE.ATTACK_TGT:			return m_AttackTarget[no].Contains( (int)party.m_Side * PARTY_UNIT_MAX + j );
@@ -686,8 +725,8 @@ public class Party
 		return ( parts <= BattleSpStatus.E_PARTS.CRITICAL_RATE ) ? (int)parts : -1;
 	}
 
-	/// <summary>スキルの効果を自分のユニットに付ける（val_1..6 の意味は eff_base_id 毎）</summary>
-	private void SkillEffect( int no, SkillParam skill, int lv )
+	/// <summary>スキルの効果を自分のユニットに付ける（val_1..6 の意味は eff_base_id 毎、actNo は使ったユニット）</summary>
+	private void SkillEffect( int no, SkillParam skill, int lv, int actNo )
 	{
 		BattleSpStatus sp = m_SpStatus[no];
 		int[] v = new int[SkillParam.SKILL_VAL_MAX];
@@ -721,7 +760,7 @@ public class Party
 		case SkillParam.E_EFF_BASE_ID.HEAL_00:
 			int heal = v[2] + v[3] * lvUp;
 			if( bRate ) heal = (int)( m_Param[no].MaxLife * heal / 100f + 0.5f );
-			Heal( no, heal );
+			Heal( no, heal + sp.GetHealSupportVal() );
 			break;
 		case SkillParam.E_EFF_BASE_ID.ADD_HEAL_00:
 			sp.AddHeal( v[0] + v[1] * lvUp, remain );
@@ -753,6 +792,42 @@ public class Party
 			break;
 		case SkillParam.E_EFF_BASE_ID.ADD_SLIP_DAMAGE_00:
 			sp.AddSlipDamage( v[0] + v[1] * lvUp, remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.ADD_REBIRTH_00:
+			// val_1:NUM_COUNT(回数)/NUM_TURN(ターン) val_2:回数 val_3,4:復活ライフ％ val_5,6:復活時バフのパーツと％
+			bool bCount = ( v[0] == (int)SkillParam.E_VAL.NUM_COUNT );
+			sp.AddRebirth( bCount, v[2] + v[3] * lvUp, bCount ? v[1] : remain, true, ToParts( v[4] ), v[5] );
+			break;
+		case SkillParam.E_EFF_BASE_ID.TGT_PROTECT_00:
+			sp.SetProtectChaNo( actNo, remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.HEAL_SUPPORT_00:
+			sp.SetHealSupport( v[0] + v[1] * lvUp, remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.ADD_STEALTH_00:
+			sp.SetStealth( true, remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.ADD_ATTACK_FORBIDDEN_00:
+			// val_1:パーティがこの数以下になったら解除（0:解除なし）
+			sp.AddForbiddenAttack( v[0], remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.ATTACK_FREQUENCY:
+			sp.SetAttackFrequency( v[0], remain );
+			break;
+		case SkillParam.E_EFF_BASE_ID.FIX_CONDITION_00:
+			sp.SetConditionFix( (BattleSpStatus.E_CONDITION)( (int)SkillParam.E_VAL.CONDITION_NORMAL - v[0] ) );
+			break;
+		case SkillParam.E_EFF_BASE_ID.DISTANCE_SEND_DAMAGE:
+			sp.SetDistanceSendDamageRate( v[0] + v[1] * lvUp );
+			break;
+		case SkillParam.E_EFF_BASE_ID.DAMAGE_REDUCTION_DELAY_DEBUFF:
+			// 効果中は被ダメ軽減、切れたらデバフ（val_3:パーツ val_4:RATE/IMMEDIATE_DATA val_5:量）
+			sp.AddDamageReduction( BattleSpStatus.E_REDUCTION_CTG.NUM_TURN, v[0] + v[1] * lvUp, false, remain, SkillParam.E_VAL.NONE, 0 );
+			sp.AddDelayBuffDebuff( false, ToParts( v[2] ), v[3] == (int)SkillParam.E_VAL.RATE, v[4], remain, SkillParam.E_VAL.NONE );
+			break;
+		case SkillParam.E_EFF_BASE_ID.ENEMY_DEAD_BUFF_00:
+			// このターンに倒した敵の数だけバフ
+			sp.AddBuffDebuff( true, ToParts( v[0] ), bRate, ( v[2] + v[3] * lvUp ) * m_NowTurnDeadNum[no], remain, (SkillParam.E_VAL)v[4] );
 			break;
 		default:
 			LibDebugLog.Log( "SkillEffect not supported : " + skill.EffBaseId );
@@ -850,9 +925,19 @@ public class Party
 	/// <summary>ターン終了時の特殊ステータス更新（最前列にいるか）</summary>
 	public void TurnEndUpdate()
 	{
+		int existNum = GetFormationNum( E_UNIT_FORM.FRONT ) + GetFormationNum( E_UNIT_FORM.BACK );
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) ) m_SpStatus[i].Update( m_Unit[i].m_Column == 0 );
+			if( !IsExistCha( i ) )
+			{
+				continue;
+			}
+			BattleSpStatus sp = m_SpStatus[i];
+			sp.Update( m_Unit[i].m_Column == 0 );
+			// 貫通はそのターンだけ
+			sp.SetPiercingFlag( false );
+			sp.SetDefaultPiercingRate();
+			sp.ClearAddForbiddenAttack( existNum );
 		}
 		SetMaxLifeBuffDebuff();
 	}
