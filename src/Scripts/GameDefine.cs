@@ -6,7 +6,3 @@ public static class GameDefine
 	/// <summary>UI前面のソーティングレイヤー名</summary>
 	public static readonly string UI_FORE = "UiFore";
 }
-
-// 参照だけ残っている名前空間
-namespace MagicTower { }
-namespace WWUtil { }

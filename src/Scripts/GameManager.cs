@@ -185,8 +185,14 @@ public class GameManager : MonoBehaviour
 	/// <summary>バックグラウンドへ行く時と終了時は、バトル中ならそのターンから再開できるようにセーブする</summary>
 	void OnApplicationPause( bool pauseStatus )
 	{
-		if( pauseStatus ) SuspendBattle();
-		else if( BattleBehaviour.I != null ) GameData.I.SetFlag( GameData.E_FLAG.SUSPEND_BATTLE, false );	// 戻ったら続ける（終了時のセーブに残さない）
+		if( pauseStatus )
+		{
+			SuspendBattle();
+		}
+		else if( BattleBehaviour.I != null )
+		{
+			GameData.I.SetFlag( GameData.E_FLAG.SUSPEND_BATTLE, false );	// 戻ったら続ける（終了時のセーブに残さない）
+		}
 	}
 
 	void OnApplicationQuit()

@@ -21,7 +21,6 @@ namespace UnityLib
 		{
 			TOP,
 			MIDDLE,
-			BOTTOM,
 		}
 
 		private const string COLOR_START	= "<color(";
@@ -134,14 +133,11 @@ namespace UnityLib
 			{
 				y = lineHeight * (lines.Count - 1) * 0.5f;
 			}
-			else if (VALIGN == E_VALIGN.BOTTOM)
-			{
-				y = lineHeight * (lines.Count - 0.5f);
-			}
 
 			string shown = "";
 			for (int l = 0; l < lines.Count; l++)
 			{
+				shown += (l > 0) ? "\n" : "";
 				float width = advance * lines[l].Count;
 				float x = advance * 0.5f;
 				if (ALIGN == E_ALIGN.CENTER)
@@ -172,8 +168,8 @@ namespace UnityLib
 					sp.SetSortingOrder(m_SortingOrder);
 					m_SpriteColor[TEXT_NUM] = lineCols[l][c];
 					TEXT_NUM++;
+					shown += lines[l][c];
 				}
-				shown += (l > 0 ? "\n" : "") + new string(lines[l].ToArray());
 				y -= lineHeight;
 			}
 			m_TextMesh.text = shown;

@@ -303,9 +303,15 @@ public sealed class GacyaPlay
 				// チュートリアル中は矢印の先だけ押せる
 				int step = TutorialStep();
 				bool[] bTouchEnable = { step < 4, step < 4, step < 4, step < 4 };
-				if (step == 4) { bTouchEnable[0] = true; }
-				else if (step == 5) { bTouchEnable[2] = true; }
-				else if (step >= 6) { bTouchEnable[3] = true; }
+				if (step == 4) {
+					bTouchEnable[0] = true;
+				}
+				else if (step == 5) {
+					bTouchEnable[2] = true;
+				}
+				else if (step >= 6) {
+					bTouchEnable[3] = true;
+				}
 
 				bool bLastTouchFlag = m_bTouchStart;
 				bool bTouchCheck = GameManager.SpriteCollider2dCheck(GameManager.I.CameraObject,

@@ -76,7 +76,7 @@ public class Party
 		{
 			list = (List<object>)jsonData["list"];
 		}
-		int num = System.Math.Min( list.Count, PARTY_UNIT_MAX );
+		int num = list.Count;
 
 		m_Unit = new Unit[num];
 		m_Param = new Param[num];
@@ -101,13 +101,13 @@ public class Party
 		for( int i = 0 ; i < num ; i++ )
 		{
 			Dictionary<string, object> dic = (Dictionary<string, object>)list[i];
-			E_UNIT_FORM form = (E_UNIT_FORM)ToInt( dic, "form", 0 );
-			m_Param[i] = new Param( ToInt( dic, "id", 0 ) );
+			E_UNIT_FORM form = (E_UNIT_FORM)int.Parse( dic["form"].ToString() );
+			m_Param[i] = new Param( int.Parse( dic["id"].ToString() ) );
 			m_BaseMaxLife[i] = m_Param[i].MaxLife;
 			m_SpStatus[i] = new BattleSpStatus();
 
 			string name = "unit_" + (int)side + "_" + i;
-			Unit unit = new Unit( side, form, m_Param[i].FileName, parentObj, name, ToInt( dic, "row", 0 ) );
+			Unit unit = new Unit( side, form, m_Param[i].FileName, parentObj, name, int.Parse( dic["row"].ToString() ) );
 			unit.m_Column = ToInt( dic, "column", START_COLUMN[(int)form] );
 			unit.m_UnitSprite.SetPos( Unit.CalcGetUnitPos( side, unit.m_Column, unit.m_Row ) );
 			unit.SetLongAttackObj( m_Param[i].LongAtkObj, parentObj, name + "_atk" );
@@ -210,7 +210,10 @@ public class Party
 		int num = 0;
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) && m_Unit[i].m_Column == column ) num++;
+			if( IsExistCha( i ) && m_Unit[i].m_Column == column )
+			{
+				num++;
+			}
 		}
 		return num;
 	}
@@ -220,7 +223,10 @@ public class Party
 		int num = 0;
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) && m_Unit[i].m_UnitForm == form ) num++;
+			if( IsExistCha( i ) && m_Unit[i].m_UnitForm == form )
+			{
+				num++;
+			}
 		}
 		return num;
 	}
@@ -229,7 +235,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) && m_Unit[i].m_Row == row && m_Unit[i].m_UnitForm == form ) return i;
+			if( IsExistCha( i ) && m_Unit[i].m_Row == row && m_Unit[i].m_UnitForm == form )
+			{
+				return i;
+			}
 		}
 		return -1;
 	}
@@ -239,7 +248,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) && m_Unit[i].m_UnitForm == form && m_SpStatus[i].Provoke && !m_SpStatus[i].IsStealth() ) return i;
+			if( IsExistCha( i ) && m_Unit[i].m_UnitForm == form && m_SpStatus[i].Provoke && !m_SpStatus[i].IsStealth() )
+			{
+				return i;
+			}
 		}
 		return -1;
 	}
@@ -256,7 +268,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) ) m_Unit[i].GoAhead();
+			if( IsExistCha( i ) )
+			{
+				m_Unit[i].GoAhead();
+			}
 		}
 	}
 
@@ -264,7 +279,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) ) m_Unit[i].ShortMove( true );
+			if( IsExistCha( i ) )
+			{
+				m_Unit[i].ShortMove( true );
+			}
 		}
 	}
 
@@ -272,7 +290,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) ) m_Unit[i].ShortMove( false );
+			if( IsExistCha( i ) )
+			{
+				m_Unit[i].ShortMove( false );
+			}
 		}
 	}
 
@@ -280,7 +301,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( m_Unit[i].m_bMove ) return false;
+			if( m_Unit[i].m_bMove )
+			{
+				return false;
+			}
 		}
 		return true;
 	}
@@ -296,14 +320,23 @@ public class Party
 	/// <summary>攻撃できるユニットか（近距離は最前列同士、他は列の和が届く距離の敵がいれば）</summary>
 	private bool IsAttackUnit( int no, bool bFrontNotExist )
 	{
-		if( !IsExistCha( no ) || m_SpStatus[no].IsAttackForbidden() ) return false;
-		if( m_Param[no].Ctg == Unit.E_UNIT_CTG.SHORT ) return !bFrontNotExist && m_Unit[no].m_Column == 0;
+		if( !IsExistCha( no ) || m_SpStatus[no].IsAttackForbidden() )
+		{
+			return false;
+		}
+		if( m_Param[no].Ctg == Unit.E_UNIT_CTG.SHORT )
+		{
+			return !bFrontNotExist && m_Unit[no].m_Column == 0;
+		}
 
 		Party enemy = GetEnemyParty();
 		for( int j = 0 ; j < enemy.m_Unit.Length ; j++ )
 		{
 			if( enemy.IsExistCha( j ) && !enemy.m_SpStatus[j].IsStealth()
-			 && m_Unit[no].m_Column + enemy.m_Unit[j].m_Column <= ATTACK_RANGE[(int)m_Param[no].Ctg] ) return true;
+			 && m_Unit[no].m_Column + enemy.m_Unit[j].m_Column <= ATTACK_RANGE[(int)m_Param[no].Ctg] )
+			{
+				return true;
+			}
 		}
 		return false;
 	}
@@ -316,7 +349,10 @@ public class Party
 			if( IsAttackUnit( i, bFrontNotExist ) )
 			{
 				bPossible = true;
-				if( m_Param[i].Ctg == Unit.E_UNIT_CTG.SHORT ) bShortAhead = true;
+				if( m_Param[i].Ctg == Unit.E_UNIT_CTG.SHORT )
+				{
+					bShortAhead = true;
+				}
 			}
 		}
 		return bPossible;
@@ -333,21 +369,36 @@ public class Party
 			m_NowTurnDeadNum[i] = 0;
 			m_AttackTarget[i].Clear();
 			m_bAttack[i] = IsAttackUnit( i, bFrontNotExist );
-			if( !m_bAttack[i] ) continue;
+			if( !m_bAttack[i] )
+			{
+				continue;
+			}
 
 			int count = libMath.Clamp( m_SpStatus[i].GetAttackCount(), 1, 4 );
 			if( m_Param[i].Ctg == Unit.E_UNIT_CTG.LONG )
 			{
 				m_Unit[i].PlayAnim( E_UNIT_ANIM.RUN_1 + ( count - 1 ), false );
 				Unit.E_LONG_ATK_OBJ obj = m_Param[i].LongAtkObj;
-				if( obj == Unit.E_LONG_ATK_OBJ.ARROW_00 || obj == Unit.E_LONG_ATK_OBJ.GUN_00 ) mng.m_bArrowAttackSe = true;
-				else mng.m_bMagicAttackSe = true;
+				if( obj == Unit.E_LONG_ATK_OBJ.ARROW_00 || obj == Unit.E_LONG_ATK_OBJ.GUN_00 )
+				{
+					mng.m_bArrowAttackSe = true;
+				}
+				else
+				{
+					mng.m_bMagicAttackSe = true;
+				}
 			}
 			else
 			{
 				m_Unit[i].PlayAnim( ( count > 1 ) ? E_UNIT_ANIM.SLAUGHTER_2 : E_UNIT_ANIM.SLAUGHTER_1, false );
-				if( m_Param[i].Ctg == Unit.E_UNIT_CTG.MIDDLE ) mng.m_bMiddleAttackSe = true;
-				else mng.m_bShortAttackSe = true;
+				if( m_Param[i].Ctg == Unit.E_UNIT_CTG.MIDDLE )
+				{
+					mng.m_bMiddleAttackSe = true;
+				}
+				else
+				{
+					mng.m_bShortAttackSe = true;
+				}
 			}
 		}
 	}
@@ -357,7 +408,10 @@ public class Party
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
 			E_UNIT_ANIM anim = m_Unit[i].GetNowAnim();
-			if( anim != E_UNIT_ANIM.WAIT && anim != E_UNIT_ANIM.DEAD && anim != E_UNIT_ANIM.NONE ) return false;
+			if( anim != E_UNIT_ANIM.WAIT && anim != E_UNIT_ANIM.DEAD && anim != E_UNIT_ANIM.NONE )
+			{
+				return false;
+			}
 		}
 		return true;
 	}
@@ -367,7 +421,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( !m_bAttack[i] ) continue;
+			if( !m_bAttack[i] )
+			{
+				continue;
+			}
 			int sent = m_NowTurnSendDamage[i];
 			int critical = m_NowturnCriticalDamage[i];
 			BattlePartyMng.I.SendDamage( m_Side, i );
@@ -383,7 +440,10 @@ public class Party
 	public void AddAttackTarget( int unitNo, E_UNIT_SIDE targetSide, int targetNo )
 	{
 		int code = (int)targetSide * PARTY_UNIT_MAX + targetNo;
-		if( !m_AttackTarget[unitNo].Contains( code ) ) m_AttackTarget[unitNo].Add( code );
+		if( !m_AttackTarget[unitNo].Contains( code ) )
+		{
+			m_AttackTarget[unitNo].Add( code );
+		}
 	}
 
 	/// <summary>ダメージを受ける。このダメージで倒れたらtrue</summary>
@@ -403,13 +463,19 @@ public class Party
 		}
 
 		BattlePartyMng.I.m_bDamageSe = true;
-		if( bCritical ) BattlePartyMng.I.m_bCriticalSe = true;
+		if( bCritical )
+		{
+			BattlePartyMng.I.m_bCriticalSe = true;
+		}
 		return disp.bDead;
 	}
 
 	private bool LifeDown( int no, int damage )
 	{
-		if( !IsExistCha( no ) ) return false;
+		if( !IsExistCha( no ) )
+		{
+			return false;
+		}
 		m_Param[no].NowLife = System.Math.Max( 0, m_Param[no].NowLife - damage );
 		return !IsExistCha( no );
 	}
@@ -450,8 +516,14 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( m_NumList[i].Count > 0 ) return false;
-			if( m_Unit[i].GetNowAnim() == E_UNIT_ANIM.DEAD && m_Unit[i].m_UnitSprite.m_GameObject.activeSelf ) return false;
+			if( m_NumList[i].Count > 0 )
+			{
+				return false;
+			}
+			if( m_Unit[i].GetNowAnim() == E_UNIT_ANIM.DEAD && m_Unit[i].m_UnitSprite.m_GameObject.activeSelf )
+			{
+				return false;
+			}
 		}
 		return true;
 	}
@@ -465,7 +537,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( GetHealValue( i ) > 0 ) return true;
+			if( GetHealValue( i ) > 0 )
+			{
+				return true;
+			}
 		}
 		return false;
 	}
@@ -488,7 +563,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( IsExistCha( i ) && m_SpStatus[i].GetTotalSlipDamageValue() > 0 ) return true;
+			if( IsExistCha( i ) && m_SpStatus[i].GetTotalSlipDamageValue() > 0 )
+			{
+				return true;
+			}
 		}
 		return false;
 	}
@@ -499,7 +577,10 @@ public class Party
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
 			int damage = IsExistCha( i ) ? m_SpStatus[i].GetTotalSlipDamageValue() : 0;
-			if( damage <= 0 ) continue;
+			if( damage <= 0 )
+			{
+				continue;
+			}
 			NumDisp disp = new NumDisp();
 			disp.val = damage;
 			disp.mark = BattleBehaviour.E_BATTLE_SPRITE.NONE;
@@ -518,7 +599,10 @@ public class Party
 	private bool IsSkillTiming( int no, SkillParam.E_TIMING timing )
 	{
 		SkillParam skill = m_Skill[no];
-		if( skill == null ) return false;
+		if( skill == null )
+		{
+			return false;
+		}
 		int turn = BattleBehaviour.I.TURN;
 		switch( timing )
 		{
@@ -549,15 +633,27 @@ public class Party
 	public int GetUseSkillChaNo( SkillParam.E_TIMING timing )
 	{
 		s_SkillTiming = timing;
-		if( m_Side == E_UNIT_SIDE.PLAYER && GameManager.I.m_bPlayerSkillForbidden ) return -1;
+		if( m_Side == E_UNIT_SIDE.PLAYER && GameManager.I.m_bPlayerSkillForbidden )
+		{
+			return -1;
+		}
 
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( m_SkillState[i] == E_SKILL_STATE.INVOKE ) return i;
-			if( m_SkillState[i] != E_SKILL_STATE.NONE || !IsExistCha( i ) || !IsSkillTiming( i, timing ) ) continue;
+			if( m_SkillState[i] == E_SKILL_STATE.INVOKE )
+			{
+				return i;
+			}
+			if( m_SkillState[i] != E_SKILL_STATE.NONE || !IsExistCha( i ) || !IsSkillTiming( i, timing ) )
+			{
+				continue;
+			}
 
 			m_SkillState[i] = E_SKILL_STATE.USED;
-			if( m_Skill[i].Timing == SkillParam.E_TIMING.FORE_FRONT_TURN_START ) m_bForeFrontSkill[i] = true;
+			if( m_Skill[i].Timing == SkillParam.E_TIMING.FORE_FRONT_TURN_START )
+			{
+				m_bForeFrontSkill[i] = true;
+			}
 			if( UnityEngine.Random.Range( 0, 100 ) < GetSkillRate( i ) )
 			{
 				m_SkillState[i] = E_SKILL_STATE.INVOKE;
@@ -579,7 +675,10 @@ public class Party
 	public void UseSkill()
 	{
 		int no = GetUseSkillChaNo( s_SkillTiming );
-		if( no == -1 ) return;
+		if( no == -1 )
+		{
+			return;
+		}
 		m_SkillState[no] = E_SKILL_STATE.USED;
 
 		SkillParam skill = m_Skill[no];
@@ -617,10 +716,16 @@ public class Party
 		for( int side = 0 ; side < parties.Length ; side++ )
 		{
 			bool bMy = ( side == (int)m_Side );
-			if( ( skill.Tgt == SkillParam.E_TGT.MY_PARTY && !bMy ) || ( skill.Tgt == SkillParam.E_TGT.ENEMY_PARTY && bMy ) ) continue;
+			if( ( skill.Tgt == SkillParam.E_TGT.MY_PARTY && !bMy ) || ( skill.Tgt == SkillParam.E_TGT.ENEMY_PARTY && bMy ) )
+			{
+				continue;
+			}
 			for( int j = 0 ; j < parties[side].m_Unit.Length ; j++ )
 			{
-				if( parties[side].IsExistCha( j ) && IsRangeUnit( no, parties[side], j, range ) ) list.Add( new int[] { side, j } );
+				if( parties[side].IsExistCha( j ) && IsRangeUnit( no, parties[side], j, range ) )
+				{
+					list.Add( new int[] { side, j } );
+				}
 			}
 		}
 
@@ -637,7 +742,10 @@ public class Party
 			int[] near = list[0];
 			foreach( int[] tgt in list )
 			{
-				if( parties[tgt[0]].m_Unit[tgt[1]].m_Column < parties[near[0]].m_Unit[near[1]].m_Column ) near = tgt;
+				if( parties[tgt[0]].m_Unit[tgt[1]].m_Column < parties[near[0]].m_Unit[near[1]].m_Column )
+				{
+					near = tgt;
+				}
 			}
 			list.Clear();
 			list.Add( near );
@@ -721,7 +829,10 @@ public class Party
 		default:									return -1;
 		}
 		BattleSpStatus.E_PARTS parts = ToParts( partsVal );
-		if( parts == BattleSpStatus.E_PARTS.CRITICAL_DAMAGE ) parts = BattleSpStatus.E_PARTS.CRITICAL_RATE;
+		if( parts == BattleSpStatus.E_PARTS.CRITICAL_DAMAGE )
+		{
+			parts = BattleSpStatus.E_PARTS.CRITICAL_RATE;
+		}
 		return ( parts <= BattleSpStatus.E_PARTS.CRITICAL_RATE ) ? (int)parts : -1;
 	}
 
@@ -730,11 +841,20 @@ public class Party
 	{
 		BattleSpStatus sp = m_SpStatus[no];
 		int[] v = new int[SkillParam.SKILL_VAL_MAX];
-		for( int i = 0 ; i < v.Length ; i++ ) v[i] = skill.GetVal( i );
+		for( int i = 0 ; i < v.Length ; i++ )
+		{
+			v[i] = skill.GetVal( i );
+		}
 		int lvUp = lv - 1;
 		int remain = skill.ValidityTime;
-		if( skill.TimeCtg == SkillParam.E_TIME_CTG.EVER ) remain = BattleSpStatus.EVER_TURN;
-		else if( skill.TimeCtg == SkillParam.E_TIME_CTG.FORE_FRONT ) remain = BattleSpStatus.FORE_FRONT_TURN;
+		if( skill.TimeCtg == SkillParam.E_TIME_CTG.EVER )
+		{
+			remain = BattleSpStatus.EVER_TURN;
+		}
+		else if( skill.TimeCtg == SkillParam.E_TIME_CTG.FORE_FRONT )
+		{
+			remain = BattleSpStatus.FORE_FRONT_TURN;
+		}
 		bool bRate = ( v[1] == (int)SkillParam.E_VAL.RATE );
 
 		switch( skill.EffBaseId )
@@ -759,7 +879,10 @@ public class Party
 			break;
 		case SkillParam.E_EFF_BASE_ID.HEAL_00:
 			int heal = v[2] + v[3] * lvUp;
-			if( bRate ) heal = (int)( m_Param[no].MaxLife * heal / 100f + 0.5f );
+			if( bRate )
+			{
+				heal = (int)( m_Param[no].MaxLife * heal / 100f + 0.5f );
+			}
 			Heal( no, heal + sp.GetHealSupportVal() );
 			break;
 		case SkillParam.E_EFF_BASE_ID.ADD_HEAL_00:
@@ -840,7 +963,10 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( m_InvokeEff[i].m_GameObject.activeSelf || m_StatusEff[i].m_GameObject.activeSelf || m_NumList[i].Count > 0 ) return true;
+			if( m_InvokeEff[i].m_GameObject.activeSelf || m_StatusEff[i].m_GameObject.activeSelf || m_NumList[i].Count > 0 )
+			{
+				return true;
+			}
 		}
 		return false;
 	}
@@ -850,14 +976,20 @@ public class Party
 	{
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
-			if( !IsExistCha( i ) ) continue;
+			if( !IsExistCha( i ) )
+			{
+				continue;
+			}
 			BattleSpStatus sp = m_SpStatus[i];
 			int add = sp.GetTotalBuffDebuff( BattleSpStatus.E_PARTS.LIFE, false, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE )
 					+ sp.GetTotalTurnBuff( BattleSpStatus.E_PARTS.LIFE, false );
 			int per = sp.GetTotalBuffDebuff( BattleSpStatus.E_PARTS.LIFE, true, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE, SkillParam.E_VAL.NONE )
 					+ sp.GetTotalTurnBuff( BattleSpStatus.E_PARTS.LIFE, true );
 			int max = System.Math.Max( 1, (int)( ( m_BaseMaxLife[i] + add ) * ( 1f + per / 100f ) ) );
-			if( max > m_Param[i].MaxLife ) m_Param[i].NowLife += max - m_Param[i].MaxLife;
+			if( max > m_Param[i].MaxLife )
+			{
+				m_Param[i].NowLife += max - m_Param[i].MaxLife;
+			}
 			m_Param[i].MaxLife = max;
 			m_Param[i].NowLife = libMath.Clamp( m_Param[i].NowLife, 1, max );
 		}
@@ -872,7 +1004,10 @@ public class Party
 		{
 			Unit unit = m_Unit[i];
 			unit.Update();
-			if( !unit.m_UnitSprite.m_SpriteAnim.IsEndAnim ) continue;
+			if( !unit.m_UnitSprite.m_SpriteAnim.IsEndAnim )
+			{
+				continue;
+			}
 			if( unit.GetNowAnim() == E_UNIT_ANIM.DEAD )
 			{
 				unit.m_UnitSprite.m_GameObject.SetActive( false );
@@ -891,9 +1026,15 @@ public class Party
 		{
 			foreach( LibSprite eff in new LibSprite[] { m_InvokeEff[i], m_StatusEff[i], m_HitEff[i] } )
 			{
-				if( !eff.m_GameObject.activeSelf ) continue;
+				if( !eff.m_GameObject.activeSelf )
+				{
+					continue;
+				}
 				eff.Update();
-				if( eff.m_SpriteAnim.IsEndAnim ) eff.m_GameObject.SetActive( false );
+				if( eff.m_SpriteAnim.IsEndAnim )
+				{
+					eff.m_GameObject.SetActive( false );
+				}
 			}
 
 			if( m_NumCnt[i] > 0 )
@@ -911,8 +1052,14 @@ public class Party
 				m_NumFont[i].SetText( Number.ConvString( disp.val, false, 4, false, Color.white ), new Vector2( pos.x + NUM_DISP_OFFSET.x, pos.y + NUM_DISP_OFFSET.y ),
 									  disp.bHeal ? HEAL_COLOR : Color.white, new Vector2( 1f, 1f ) );
 				m_NumCnt[i] = NUM_DISP_TIME;
-				if( !disp.bHeal ) PlayEffect( m_HitEff[i], disp.bGuard ? BattleBehaviour.E_ANIM_CLIP.GUARD : BattleBehaviour.E_ANIM_CLIP.HIT_00 );
-				if( disp.mark != BattleBehaviour.E_BATTLE_SPRITE.NONE ) m_Unit[i].SetStringEffect( disp.mark, NUM_DISP_TIME, 0 );
+				if( !disp.bHeal )
+				{
+					PlayEffect( m_HitEff[i], disp.bGuard ? BattleBehaviour.E_ANIM_CLIP.GUARD : BattleBehaviour.E_ANIM_CLIP.HIT_00 );
+				}
+				if( disp.mark != BattleBehaviour.E_BATTLE_SPRITE.NONE )
+				{
+					m_Unit[i].SetStringEffect( disp.mark, NUM_DISP_TIME, 0 );
+				}
 				if( disp.bDead )
 				{
 					m_Unit[i].PlayAnim( E_UNIT_ANIM.DEAD, false );
@@ -960,12 +1107,18 @@ public class Party
 	public int GetResultCoinBonus()
 	{
 		int bonus = 0;
-		if( m_Side == E_UNIT_SIDE.PLAYER && GameManager.I.m_bPlayerSkillForbidden ) return 0;
+		if( m_Side == E_UNIT_SIDE.PLAYER && GameManager.I.m_bPlayerSkillForbidden )
+		{
+			return 0;
+		}
 		for( int i = 0 ; i < m_Unit.Length ; i++ )
 		{
 			SkillParam skill = m_Skill[i];
 			if( !IsExistCha( i ) || skill == null || skill.Timing != SkillParam.E_TIMING.RESULT
-			 || skill.EffBaseId != SkillParam.E_EFF_BASE_ID.RESULT_MONEY_UP ) continue;
+			 || skill.EffBaseId != SkillParam.E_EFF_BASE_ID.RESULT_MONEY_UP )
+			{
+				continue;
+			}
 			if( UnityEngine.Random.Range( 0, 100 ) < GetSkillRate( i ) )
 			{
 				bonus += skill.GetVal( 0 ) + skill.GetVal( 1 ) * ( m_Unit[i].m_SkillLv - 1 );

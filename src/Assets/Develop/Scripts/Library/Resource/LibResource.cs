@@ -295,10 +295,6 @@ namespace UnityLib
                 Texture2D tex = (Texture2D)obj;
                 obj = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS);
             }
-            else if (typeof(T) == typeof(Texture2D) && obj is Sprite)
-            {
-                obj = ((Sprite)obj).texture;
-            }
             asset = obj as T;
         }
 
