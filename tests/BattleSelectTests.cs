@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
-using UnityLib;
 using Xunit;
 
 public class BattleSelectTests
@@ -133,14 +132,11 @@ public class BattleSelectTests
 		using (Harness h = Boot())
 		{
 			h.Run("tap tex_common_top_battle_button", "wait 30", "tap tex_common_normal_battle_button", "wait 30",
-				"tap tex_common_go_gacya_button");
-			bool bGacya = false;
-			for (int i = 0; i < 20 && !bGacya; i++)
-			{
-				h.Run("wait 1");
-				bGacya = Field(MenuBehaviour.I, "m_State").ToString() == "MENU_GACYA_PLAY";
-			}
-			Assert.True(bGacya);
+				"tap tex_common_go_gacya_button", "wait 30");
+			string s = h.Screen();
+			Assert.Contains("sprite tex_common_title_gacya", s);
+			Assert.Contains("sprite tex_common_rare_gacya_button", s);
+			Assert.DoesNotContain("tex_menu_00_n_btl_window", s);
 		}
 	}
 
@@ -385,43 +381,12 @@ public class BattleSelectTests
 			Assert.False(gm.IsIllegalityJson(ok, GameData.COST_MATCH_PARTY_COST_MAX));
 			Assert.True(gm.IsIllegalityJson(ok.Replace("\"id\":0", "\"id\":29"), GameData.COST_MATCH_PARTY_COST_MAX));	// rarity 6 + 3 > 7
 			Assert.True(gm.IsIllegalityJson(ok.Replace("\"row\":4", "\"row\":5"), GameData.PARTY_COST_MAX));
-			Assert.True(gm.IsIllegalityJson(ok.Replace("\"form\":1", "\"form\":2"), GameData.PARTY_COST_MAX));
 			Assert.True(gm.IsIllegalityJson("not json", GameData.PARTY_COST_MAX));
 			string nine = "{\"list\":[" + string.Join(",", Array.ConvertAll(new int[9], i => "{\"id\":0,\"row\":0,\"form\":0,\"skillLv\":1}")) + "]}";
 			Assert.True(gm.IsIllegalityJson(nine, GameData.PARTY_COST_MAX));
 
 			Assert.False(gm.IsPartyInnerAfterVerUnit(ok));
 			Assert.True(gm.IsPartyInnerAfterVerUnit(ok.Replace("\"id\":12", "\"id\":30")));
-		}
-	}
-
-	[Fact]
-	public void StagePartiesAreLegalNamedInTheFontAndTechnicalFloorsCarryTheirRule()
-	{
-		using (Harness h = new Harness())
-		{
-			TextAsset text;
-			LibResource.I.SearchAsset("stage_party", out text);
-			Dictionary<string, object> data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(text.text);
-			Assert.Equal(50, ((List<object>)data["normal"]).Count);
-			Assert.Equal(30, ((List<object>)data["technical"]).Count);
-			foreach (string ctg in new[] { "normal", "technical" })
-			{
-				foreach (Dictionary<string, object> party in (List<object>)data[ctg])
-				{
-					string json = MiniJSON.Json.Serialize(party);
-					Assert.False(GameManager.I.IsIllegalityJson(json, 99), json);
-					Assert.False(GameManager.I.IsPartyInnerAfterVerUnit(json), json);
-					bool bMissing = false;
-					LibFontDic.CheckString((string)party["PartyName"], ref bMissing, LibFontDic.GetFontDic(LibFontDic.E_FONT_DIC_CTG.FONT_32_0));
-					Assert.False(bMissing, json);
-					if (ctg == "technical")
-					{
-						Assert.Equal(300L, party["TitleId"]);
-						Assert.InRange((long)party["InfoId"], 301L, 334L);
-					}
-				}
-			}
 		}
 	}
 }

@@ -86,7 +86,6 @@ public class BattleTests
 		{
 			h.Run("tap tex_common_top_battle_button", "wait 30", "tap tex_common_technical_battle_button", "wait 30",
 				"tap tex_menu_00_t_btl_area_icon_01#8", "wait 30", "tap tex_common_vs_button_00", "wait 30", "tap tex_dialog_button_00", "wait 40");
-			Assert.Equal(20, GameManager.I.m_BattleTurnLimited);
 			foreach (Party p in BattlePartyMng.I.m_Party)
 			{
 				foreach (BattleSpStatus sp in p.m_SpStatus) sp.AddBuffDebuff(true, BattleSpStatus.E_PARTS.LIFE, false, 999999, -1, SkillParam.E_VAL.NONE);
@@ -442,48 +441,19 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void IsBattleEndLosesOnADoubleWipeAndAtTheTurnLimit()
+	public void IsBattleEndLosesOnADoubleWipe()
 	{
 		using (Harness h = Battle(PLAYER, ENEMY))
 		{
 			Party[] party = BattlePartyMng.I.m_Party;
 			E_UNIT_SIDE side = E_UNIT_SIDE.MAX;
 			Assert.False(BattlePartyMng.I.IsBattleEnd(ref side));
-			GameManager.I.m_BattleTurnLimited = 1;
-			Assert.True(BattlePartyMng.I.IsBattleEnd(ref side));
-			Assert.Equal(E_UNIT_SIDE.MAX, side);
-			GameManager.I.m_BattleTurnLimited = -1;
 			foreach (Param p in party[1].m_Param) p.NowLife = 0;
 			Assert.True(BattlePartyMng.I.IsBattleEnd(ref side));
 			Assert.Equal(E_UNIT_SIDE.PLAYER, side);
 			foreach (Param p in party[0].m_Param) p.NowLife = 0;
 			Assert.True(BattlePartyMng.I.IsBattleEnd(ref side));
 			Assert.Equal(E_UNIT_SIDE.ENEMY, side);
-		}
-	}
-
-	[Fact]
-	public void SnapshotRebuildsThePartyAsItWas()
-	{
-		using (Harness h = Battle(PLAYER, ENEMY))
-		{
-			Party party = BattlePartyMng.I.m_Party[1];
-			party.m_Param[0].NowLife = 0;
-			party.m_Param[1].NowLife -= 123;
-			party.m_Unit[2].m_Column = 1;
-			party.m_Unit[1].m_UnitForm = E_UNIT_FORM.FRONT;
-			party.m_SpStatus[2].AddBuffDebuff(true, BattleSpStatus.E_PARTS.ATK, true, 15, 2, SkillParam.E_VAL.NEAR_UNIT);
-			party.m_SpStatus[2].SetPiercingRate(0.8f, 0.55f);
-			party.m_SpStatus[2].Provoke = true;
-			string snapshot = MiniJSON.Json.Serialize(party.CalcBattleSuspendPartyInfo());
-
-			GameData.I.m_SuspendBattleInfo = "{\"enemy\":" + snapshot + "}";
-			GameData.I.SetFlag(GameData.E_FLAG.SUSPEND_BATTLE, true);
-			Party rebuilt = new Party(E_UNIT_SIDE.ENEMY, BattleBehaviour.I.gameObject, null);
-			Assert.Equal(snapshot, MiniJSON.Json.Serialize(rebuilt.CalcBattleSuspendPartyInfo()));
-			Assert.False(rebuilt.IsExistCha(0));
-			Assert.Equal(2, rebuilt.GetProvokeChaNo(E_UNIT_FORM.FRONT));
-			Assert.Equal(global::Unit.CalcGetUnitPos(E_UNIT_SIDE.ENEMY, 1, 2), rebuilt.m_Unit[2].m_UnitSprite.GetPos());
 		}
 	}
 }

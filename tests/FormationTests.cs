@@ -1,11 +1,10 @@
-using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 // Formation (SetFormation), card list (VisualDictionary) and unit info (UnitInfo) as MenuBehaviour drives them
 public class FormationTests
 {
-	private static readonly string[] TO_MENU = { "wait 400", "tap tex_title_02_0", "wait 200", "tap tex_title_bg", "wait 300" };
 	private const string FORMATION = "tap tex_common_top_formation_button";
 
 	// A save with units 0..25 owned and the tutorial over (step >= 0: the tutorial at that step), then the menu
@@ -22,7 +21,7 @@ public class FormationTests
 			GameData.I.SetFlag(GameData.E_FLAG.COST_MATCHING_PARTY_SEND, false);
 			GameManager.I.SaveGame();
 		}
-		h.Run(TO_MENU);
+		h.ToMenu();
 		return h;
 	}
 
@@ -37,6 +36,12 @@ public class FormationTests
 	}
 
 	private static int Count(string screen, string line) { return Regex.Matches(screen, Regex.Escape(line)).Count; }
+
+	// The numbers of the cards shown, in listing order
+	private static string Cards(string screen)
+	{
+		return string.Join(" ", Regex.Matches(screen, @"sprite tex_card_unit_(\d+) ").Select(m => m.Groups[1].Value));
+	}
 
 	[Fact]
 	public void FormationSwapsReplacesRemovesSwitchesAndSavesOnReturn()
@@ -114,15 +119,31 @@ public class FormationTests
 			s = h.Screen();
 			Assert.Contains("text \"10\" (4.56, 1.88)", s);               // owned LONG units
 			Assert.Contains("sprite tex_card_unit_001 (-3.07, 0.77)", s);
-			h.Run("tap tex_common_list_sort_button", "wait 30");
-			s = h.Screen();
-			Assert.Contains("sprite tex_list_sort_ctg_atk (-3.01, -2.41)", s);
-			Assert.Contains("sprite tex_list_sort_ctg_def (-1.80, -2.41)", s);
-			Assert.Contains("sprite tex_card_unit_025 (-3.07, 0.77)", s);    // ATK 197 first
-			h.Run("hold tex_card_unit_025 40", "wait 30");
-			Assert.Contains("text \"大賢者\"", h.Screen());
-			h.Run("tap 0 0", "wait 60");
-			Assert.Contains("sprite tex_card_unit_025 (-3.07, 0.77)", h.Screen());
+			Assert.Equal("001 004 007 009 011 014 015 020 022 025", Cards(s));
+			// each tap the next sort (now, next): ATK, DEF, life, rarity high first, attribute 0 first, latest got first, id; equal keys by id
+			string[,] sorts =
+			{
+				{ "atk", "def", "025 020 022 015 014 011 009 007 001 004" },     // ATK 197 first
+				{ "def", "life", "025 022 020 014 015 007 009 011 001 004" },    // DEF 57: 7, 9; 48: 1, 4
+				{ "life", "rare", "025 022 020 014 015 007 009 011 004 001" },
+				{ "rare", "attr", "025 020 022 014 015 007 009 011 001 004" },
+				{ "attr", "new", "004 009 001 014 022 025 007 011 015 020" },
+				{ "new", "id", "025 022 020 015 014 007 011 004 009 001" },     // got 1, 9, 4, 11, 7 (a new save), then 14..25
+				{ "id", "atk", "001 004 007 009 011 014 015 020 022 025" },
+			};
+			for (int i = 0; i < sorts.GetLength(0); i++)
+			{
+				h.Run("tap tex_common_list_sort_button", "wait 30");
+				s = h.Screen();
+				Assert.Contains("sprite tex_list_sort_ctg_" + sorts[i, 0] + " (-3.01, -2.41)", s);
+				Assert.Contains("sprite tex_list_sort_ctg_" + sorts[i, 1] + " (-1.80, -2.41)", s);
+				Assert.Equal(sorts[i, 2], Cards(s));
+				if (i > 0) continue;
+				h.Run("hold tex_card_unit_025 40", "wait 30");
+				Assert.Contains("text \"大賢者\"", h.Screen());
+				h.Run("tap 0 0", "wait 60");
+				Assert.Equal(sorts[0, 2], Cards(h.Screen()));                 // still sorted after the unit info
+			}
 		}
 	}
 
@@ -148,11 +169,7 @@ public class FormationTests
 			Assert.Equal(10, GameData.I.GetVal(GameData.E_VAL.TUTORIAL_STEP));
 			h.Run("tap tex_dialog_button_00", "wait 60");
 			Assert.Contains("sprite tex_menu_00_tutorial_arrow (-3.66, -2.60)", h.Screen());
-			// the changed matching party goes to the server (another job's); here to a closed loopback port
-			string proxy = System.Environment.GetEnvironmentVariable("http_proxy");
-			System.Environment.SetEnvironmentVariable("http_proxy", "127.0.0.1:9");
 			h.Run("tap tex_common_return_button", "wait 60");
-			System.Environment.SetEnvironmentVariable("http_proxy", proxy);
 			Assert.Equal(11, GameData.I.GetVal(GameData.E_VAL.TUTORIAL_STEP));
 			Assert.True(GameData.I.IsFlag(GameData.E_FLAG.MATCHING_PARTY_SEND));
 		}
@@ -225,38 +242,6 @@ public class FormationTests
 			h.Run("tap tex_common_list_page_r", "wait 30");
 			Assert.Contains("sprite tex_matching_save_check", h.Screen());
 			Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.MATCHING_USE_PARTY_NO));   // kept until return
-		}
-	}
-
-	[Fact]
-	public void SevenSortsOrderByTheirKeyThenId()
-	{
-		using (Harness h = new Harness())
-		{
-			List<ZukanClass> list = new List<ZukanClass>();
-			for (int i = 29; i >= 0; i--)
-			{
-				list.Add(new ZukanClass { unitParam = ParamManager.I.GetParam(i), getNo = i % 4 });
-			}
-			var sorts = new (System.Comparison<ZukanClass> cmp, System.Func<ZukanClass, int> key)[]
-			{
-				(ZukanClass.Compare_ID_Asc, z => z.unitParam.Id),
-				(ZukanClass.Compare_ATK_Desc, z => -z.unitParam.Atk),
-				(ZukanClass.Compare_DEF_Desc, z => -z.unitParam.Def),
-				(ZukanClass.Compare_LIFE_Desc, z => -z.unitParam.MaxLife),
-				(ZukanClass.Compare_RARE_Desc, z => -z.unitParam.Rarity),
-				(ZukanClass.Compare_ATTR_Asc, z => (int)z.unitParam.Attr),
-				(ZukanClass.Compare_GetNo_Desc, z => -z.getNo),
-			};
-			foreach (var sort in sorts)
-			{
-				list.Sort(sort.cmp);
-				for (int i = 1; i < list.Count; i++)
-				{
-					int a = sort.key(list[i - 1]), b = sort.key(list[i]);
-					Assert.True(a < b || (a == b && list[i - 1].unitParam.Id < list[i].unitParam.Id));
-				}
-			}
 		}
 	}
 }

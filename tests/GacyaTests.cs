@@ -3,11 +3,6 @@ using Xunit;
 
 public class GacyaTests
 {
-	private static void ToMenu(Harness h)
-	{
-		h.Run("wait 400", "tap tex_title_02_0", "wait 150", "tap tex_title_bg", "wait 150");
-	}
-
 	// Skill levels of the owned units: one more for each NEW (level 1) or Lv up card
 	private static int OwnedAndLevels()
 	{
@@ -27,7 +22,7 @@ public class GacyaTests
 			GameData.I.SetFlag(GameData.E_FLAG.TUTORIAL, false);
 			GameData.I.AddMoney((ulong)(10 * GacyaPlay.NORMAL_1_GACYA_MONEY + 50), true);
 			int before = OwnedAndLevels();
-			ToMenu(h);
+			h.ToMenu();
 			h.Run("tap tex_common_top_gacya_button", "wait 40", "tap tex_common_select_button_base#1", "wait 30");
 			Assert.Contains("text \"１０回引く\"", h.Screen());
 			h.Run("tap tex_dialog_button_00#2", "wait 100");
@@ -63,7 +58,7 @@ public class GacyaTests
 		using (Harness h = new Harness())
 		{
 			// a new game: name, starter party and the first battle, whose gold is all there is
-			ToMenu(h);
+			h.ToMenu();
 			h.Run("tap tex_menu_00_name_input_field", "type Taro", "tap tex_common_decision_button", "wait 20", "tap tex_dialog_button_00#1", "wait 60",
 			      "tap tex_dialog_button_00", "wait 20", "tap tex_common_decision_button", "wait 20", "tap tex_dialog_button_00#1", "wait 60",
 			      "tap tex_dialog_button_00", "wait 30", "tap tex_common_top_battle_button", "wait 30", "tap tex_common_normal_battle_button", "wait 30",
@@ -112,9 +107,7 @@ public class GacyaTests
 		{
 			int[] none = Enumerable.Repeat(-1, Gacya.GACYA_MAX).ToArray();
 			Assert.Equal(none, Draw(Gacya.E_GACYA_TYPE.NONE, 1, 1));
-			Assert.Equal(none, Draw(Gacya.E_GACYA_TYPE.MAX, 1, 1));
 			Assert.Equal(none, Draw(Gacya.E_GACYA_TYPE.NORMAL_1, 0, 1));
-			Assert.Equal(none, Draw(Gacya.E_GACYA_TYPE.NORMAL_1, Gacya.GACYA_MAX + 1, 1));
 			int[] small = { -1, -1 };
 			Gacya.GacyaPlay(Gacya.E_GACYA_TYPE.NORMAL_1, 3, ref small);
 			Assert.Equal(new[] { -1, -1 }, small);

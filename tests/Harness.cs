@@ -40,8 +40,14 @@ public sealed class Harness : IDisposable
 			GameManager.I.SaveGame();
 		}
 		Harness b = new Harness(path);
-		b.Run("wait 400", "tap tex_title_02_0", "wait 150", "tap tex_title_bg", "wait 150");
+		b.ToMenu();
 		return b;
+	}
+
+	// From the title to the menu as a player taps through it
+	public void ToMenu()
+	{
+		Run("wait 400", "tap tex_title_02_0", "wait 200", "tap tex_title_bg", "wait 200");
 	}
 
 	// A message as the listing prints its text

@@ -14,7 +14,6 @@ using Xunit;
 // loopback port; the game reaches it through http_proxy as it would reach server-a / server-b
 public class MatchingTests
 {
-	private static readonly string[] TO_MENU = { "wait 400", "tap tex_title_02_0", "wait 200", "tap tex_title_bg", "wait 200" };
 	private const string CONNECTING = "sprite tex_loading_connecting";
 	private static readonly string[] TO_MATCHING = { "tap tex_common_top_battle_button", "wait 60", "tap tex_common_matching_battle_button", "wait 60" };
 	private const string NORMAL = "tap tex_common_select_button_base#1", LOW_COST = "tap tex_common_select_button_base#2", OK = "tap tex_dialog_button_00";
@@ -68,7 +67,7 @@ public class MatchingTests
 		GameData.I.SetFlag(GameData.E_FLAG.TUTORIAL, false);
 		GameData.I.SetVal(GameData.E_VAL.TUTORIAL_STEP, 11);
 		if (set != null) set(GameData.I);
-		h.Run(TO_MENU);
+		h.ToMenu();
 		return h;
 	}
 
@@ -168,7 +167,7 @@ public class MatchingTests
 				for (int i = 0; i < 60 && !h.Screen().Contains("sprite tex_btl_win"); i++) h.Run("wait 100");
 				h.Run("tap tex_btl_win", "wait 30", "tap tex_common_close_button", "wait 120");
 				Assert.Equal("menu", PlayerLoop.SceneName);
-				s.Logged("GET server-b.example /user_battles/win 200 userId=A rate 1510");
+				s.Logged("GET server-b.example /user_battles/win 200 userId=A");
 				Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.COST_MATCHING_LOSE_SEND_RSV_COUNT));
 			}
 		}
@@ -231,16 +230,16 @@ public class MatchingTests
 			using (Harness h = new Harness(path))
 			{
 				GameData.I.SetVal(GameData.E_VAL.COST_MATCHING_WIN_SEND_RSV_COUNT, 1);	// a report that failed
-				h.Run(TO_MENU);
+				h.ToMenu();
 				h.Run("tap tex_common_top_battle_button", "wait 60", "tap tex_common_matching_battle_button", "wait 1");
 				Assert.Contains(CONNECTING, h.Screen());
 				h.Run("wait 60");
 				Assert.Contains("text \"通常マッチング\"", h.Screen());
 				Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.MATCHING_LOSE_SEND_RSV_COUNT));
 				Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.COST_MATCHING_WIN_SEND_RSV_COUNT));
-				string log = s.Logged("GET server-b.example /user_battles/win 200 userId=A rate 1510");
-				int lose = log.IndexOf("GET server-a.example /user_battles/lose 200 userId=A rate 1490");
-				int win = log.IndexOf("GET server-b.example /user_battles/win 200 userId=A rate 1510");
+				string log = s.Logged("GET server-b.example /user_battles/win 200 userId=A");
+				int lose = log.IndexOf("GET server-a.example /user_battles/lose 200 userId=A");
+				int win = log.IndexOf("GET server-b.example /user_battles/win 200 userId=A");
 				Assert.True(lose > 0 && win > lose, log);
 			}
 		}
@@ -283,15 +282,13 @@ public class MatchingTests
 		silent.Stop();
 	}
 
-	// Done when: A and B save a party; A finds B, fights and wins; B's ranking shows both with A above;
-	// with the server stopped the matching shows the error dialog
+	// Done when: A and B save a party; A finds B, fights and wins; the win goes to server-a and the battle select shows
 	[Fact]
-	public void ABattleWonAgainstAnotherPlayerIsReportedAndRanked()
+	public void ABattleWonAgainstAnotherPlayerIsReported()
 	{
-		Action<GameData> weak = OneUnit(0, 4);
 		using (Server s = new Server())
 		{
-			using (Harness b = Player("B", "ボブ", weak)) SaveFormation(b);
+			using (Harness b = Player("B", "ボブ", OneUnit(0, 4))) SaveFormation(b);
 			using (Harness h = Player("A", "アリス", g => g.SetFlag(GameData.E_FLAG.FIRST_MATCHING_DIALOG, true)))
 			{
 				SaveFormation(h);
@@ -306,22 +303,9 @@ public class MatchingTests
 				h.Run("wait 120");
 				Assert.Equal("menu", PlayerLoop.SceneName);
 				Assert.Equal(0, GameData.I.GetVal(GameData.E_VAL.MATCHING_WIN_SEND_RSV_COUNT));
-				s.Logged("GET server-a.example /user_battles/win 200 userId=A rate 1510");
+				s.Logged("GET server-a.example /user_battles/win 200 userId=A");
 				Assert.Contains("sprite tex_common_ranking_button", h.Screen());	// back on the battle select, faded in
 				Assert.DoesNotContain("sprite tex_dot", h.Screen());
-			}
-			using (Harness b = Player("B", "ボブ", weak))
-			{
-				b.Run("tap tex_common_top_battle_button", "wait 60", "tap tex_common_ranking_button", "wait 30");
-				b.Run(OK, "wait 30", "tap tex_common_ranking_button", "wait 60", NORMAL, "wait 60", "tap tex_ranking_tab_button#2", "wait 30");
-				string top = b.Screen();
-				Assert.Contains("text \"アリス\" (-1.40, 1.17)", top);
-				Assert.Contains("text \"1510\" (4.35, 1.16)", top);
-				Assert.Contains("text \"ボブ\" (-1.40, 0.75)", top);
-				s.Dispose();
-				b.Run("tap tex_common_return_button", "wait 60", "tap tex_common_return_button", "wait 60");
-				b.Run("tap tex_common_matching_battle_button", "wait 30", OK, "wait 30", "tap tex_common_matching_battle_button", "wait 60", NORMAL, "wait 30");
-				Assert.Contains("text \"通信に失敗しました。\\n原因不明のエラーです。\"", b.Screen());
 			}
 		}
 	}

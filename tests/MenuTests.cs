@@ -5,7 +5,6 @@ using Xunit;
 // The menu scene's jobs through MenuBehaviour as the start builds it
 public class MenuTests
 {
-	private static readonly string[] TO_MENU = { "wait 400", "tap tex_title_02_0", "wait 180", "tap tex_title_bg", "wait 200" };
 	private const string TOP = "sprite tex_common_top_others_button";
 
 	// Boots a fresh save; without a step the tutorial is taken as finished
@@ -22,7 +21,7 @@ public class MenuTests
 		}
 		else GameData.I.SetVal(GameData.E_VAL.TUTORIAL_STEP, step);
 		GameData.I.SetFlag(GameData.E_FLAG.NEW_VERSION_INFO_MENU, newVersion);
-		h.Run(TO_MENU);
+		h.ToMenu();
 		return h;
 	}
 

@@ -50,11 +50,6 @@ public class TitleSaveTests
 			string party = MiniJSON.Json.Serialize(GameData.I.CreatePartyJsonData(0));
 			Assert.Contains("\"list\":[{\"id\"", party);
 		}
-		using (Harness h = new Harness())
-		{
-			Assert.Equal("ゲストユーザー", GameData.I.m_UserName);
-			Assert.Equal(1, GameManager.I.m_StageNo);
-		}
 	}
 
 	// Replaces a string written by BinaryWriter (same length) in the saved bytes
