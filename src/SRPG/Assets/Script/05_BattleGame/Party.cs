@@ -457,6 +457,10 @@ public class Party
 				  : bResist ? BattleBehaviour.E_BATTLE_SPRITE.UI_RESIST : BattleBehaviour.E_BATTLE_SPRITE.NONE;
 		disp.bDead = LifeDown( targetNo, damage );
 		m_NumList[targetNo].Add( disp );
+		if( disp.bDead && Rebirth( targetNo ) )
+		{
+			disp.bDead = false;
+		}
 
 		BattlePartyMng.I.m_bDamageSe = true;
 		if( bCritical )
@@ -473,7 +477,7 @@ public class Party
 			return false;
 		}
 		m_Param[no].NowLife = System.Math.Max( 0, m_Param[no].NowLife - damage );
-		return !IsExistCha( no ) && !Rebirth( no );
+		return !IsExistCha( no );
 	}
 
 	/// <summary>倒れたユニットが復活の値（最大ライフの％）で立ち上がる。回数制なら1回減り、復活時のバフ・デバフが付く</summary>
@@ -582,6 +586,10 @@ public class Party
 			disp.mark = BattleBehaviour.E_BATTLE_SPRITE.NONE;
 			disp.bDead = LifeDown( i, damage );
 			m_NumList[i].Add( disp );
+			if( disp.bDead && Rebirth( i ) )
+			{
+				disp.bDead = false;
+			}
 		}
 	}
 
