@@ -60,7 +60,7 @@ public sealed class GameHttp
 			// JSONのデータをBase64に変換してからGETパラメータで設定する
 			byte[] aBytes = System.Text.Encoding.UTF8.GetBytes( postData );
 			string base64Str = Convert.ToBase64String( aBytes );
-			url += "&json=" + base64Str;
+			url += "&json=" + Uri.EscapeDataString( base64Str );
 			LibDebugLog.Log( "URL : " + url );
 			WWWWrapper.I.GET( url );
 		}
@@ -212,7 +212,7 @@ public class WWWWrapper : MonoBehaviour
 				m_ErrorCode = m_WWW.responseHeaders["STATUS"];
 			}
 
-			if ( m_ErrorCode != null && m_ErrorCode.Equals( "520" ) )
+			if ( m_ErrorCode != null && m_ErrorCode.Equals( "520" ) && m_WWW.responseHeaders.ContainsKey( "SUBJECT" ) )
 			{
 				//エラー文をデコード
 				var decodedBytes = Convert.FromBase64String( m_WWW.responseHeaders["SUBJECT"] );

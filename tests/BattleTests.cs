@@ -261,6 +261,12 @@ public class BattleTests
 		sp.Update(true);
 		Assert.Equal(new[] { -10, 20, 12 }, new[] { atk(), atkRate(), def() });
 
+		// a life-condition buff counts at or below (DOWN) or at or above (UP) its life percent
+		sp.AddLifeCondiBuffDebuff(true, BattleSpStatus.E_PARTS.CRITICAL_RATE, true, 7, SkillParam.E_VAL.SELF_LIFE_DOWN, 50, 1);
+		sp.AddLifeCondiBuffDebuff(true, BattleSpStatus.E_PARTS.CRITICAL_RATE, true, 30, SkillParam.E_VAL.SELF_LIFE_UP, 80, 1);
+		Func<int, int> critical = life => sp.GetTotalLifeConditionBuffDebuff(BattleSpStatus.E_PARTS.CRITICAL_RATE, true, life);
+		Assert.Equal(new[] { 7, 7, 0, 30, 30 }, new[] { critical(30), critical(50), critical(60), critical(80), critical(100) });
+
 		// a one-time reduction goes after the hit, a turn one at its turn end
 		Func<int> cut = () => sp.GetDamageReduction(global::Unit.E_UNIT_CTG.SHORT, 100, SkillParam.E_VAL.NONE);
 		sp.AddDamageReduction(BattleSpStatus.E_REDUCTION_CTG.TURN_INSTANT, 50, true, 0, SkillParam.E_VAL.NONE, 0);
@@ -270,6 +276,41 @@ public class BattleTests
 		Assert.Equal(20, cut());
 		sp.Update(false);
 		Assert.Equal(0, cut());
+	}
+
+	private static AudioSource BgmChannel(int ch)
+	{
+		return ((UnityLib.LibAudioPlay[])typeof(UnityLib.LibBgmPlayer).GetField("m_Audios", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UnityLib.LibBgmPlayer.I))[ch].PlaySource;
+	}
+
+	[Fact]
+	public void JinglePausedResumesSePausedThenStoppedFreesItsChannelIntroAfterACrossfadeKeepsItsVolume()
+	{
+		using (Harness h = new Harness())
+		{
+			h.Run("wait 1");
+			UnityLib.LibBgmPlayer.Play(GameSound.GetBgmName(E_BGM_ID.WIN_JINGLE), 1f, false);
+			h.Run("wait 10");
+			UnityLib.LibBgmPlayer.Pause();
+			h.Run("wait 10");
+			UnityLib.LibBgmPlayer.I.UnPauseCore();
+			h.Run("wait 1");
+			Assert.Contains("sound jingle_win", h.Screen());
+
+			int ch = UnityLib.libSEPlayer.Play(GameSound.GetSeName(E_SE_ID.OK));
+			UnityLib.libSEPlayer.Pause(ch);
+			UnityLib.libSEPlayer.Stop(ch);
+			Assert.Equal(ch, UnityLib.libSEPlayer.Play(GameSound.GetSeName(E_SE_ID.OK)));
+
+			// channel 1 fades out from the second crossfade when the intro reserves the loop on it
+			UnityLib.LibBgmPlayer.Play(GameSound.GetBgmName(E_BGM_ID.MENU), 1f, true);
+			UnityLib.LibBgmPlayer.Play(GameSound.GetBgmName(E_BGM_ID.MATTING_BATTLE), 1f, true, 30);
+			UnityLib.LibBgmPlayer.Play(GameSound.GetBgmName(E_BGM_ID.MENU), 1f, true, 30);
+			UnityLib.LibBgmPlayer.I.PlayIntroCore(GameSound.GetBgmName(E_BGM_ID.NORMAL_BATTLE_ZENHAN_INTRO_ONLY), GameSound.GetBgmName(E_BGM_ID.NORMAL_BATTLE_ZENHAN), 1f, true);
+			h.Run("wait 60");
+			Assert.Contains("sound normal_battle_Zenhan", h.Screen());
+			Assert.Equal(1f, BgmChannel(1).volume);
+		}
 	}
 
 	// A battle started at once between two given parties (the matching party slot and the matching opponent)
@@ -315,7 +356,18 @@ public class BattleTests
 
 			player.m_SpStatus[0].SetPiercingFlag(true);
 			player.m_Unit[0].m_Column = 0;
+			int life = enemy.m_Param[1].NowLife;
 			Assert.Equal("01", Hit(0));	// pierces to the back unit of that row
+			// the distance damage to the pierced unit counts its own column: 0 + 2, x(1 + 1600% x 2/8)
+			int pierced = life - enemy.m_Param[1].NowLife;
+			player.m_SpStatus[0].SetDistanceSendDamageRate(1600);
+			enemy.m_Unit[0].m_Column = 0;
+			enemy.m_Unit[1].m_Column = 2;
+			enemy.m_Param[1].NowLife = pierced * 3;
+			Hit(0);
+			Assert.Equal(0, enemy.m_Param[1].NowLife);
+			player.m_SpStatus[0].SetDistanceSendDamageRate(100);
+			enemy.m_Param[1].NowLife = life;
 			player.m_Unit[0].m_Column = 1;
 			Assert.Equal("0", Hit(0));		// not from behind the front column
 

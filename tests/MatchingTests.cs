@@ -71,7 +71,7 @@ public class MatchingTests
 		return h;
 	}
 
-	// A request to the server stand-in as GameHttp sends it (party JSON in base64, unescaped)
+	// A request to the server stand-in as GameHttp sends it (party JSON in base64, escaped for the query)
 	private static void Get(string url)
 	{
 		using (HttpClient c = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) }))
@@ -83,7 +83,7 @@ public class MatchingTests
 	private static void Register(string id, string name)
 	{
 		string json = "{\"list\":[{\"id\":0,\"row\":0,\"form\":0,\"skillLv\":1}],\"UserName\":\"" + name + "\",\"PartyName\":\"\"}";
-		Get("users/registration?userId=" + id + "&json=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
+		Get("users/registration?userId=" + id + "&json=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(json))));
 	}
 
 	// A matching party of one unit
@@ -180,7 +180,7 @@ public class MatchingTests
 		{
 			for (int i = 1; i <= 11; i++) Register("P" + i, "Ｐ" + i);
 			Get("user_battles/win?userId=P2&0");
-			using (Harness h = Player("A", "アリス"))
+			using (Harness h = Player("A", "ゾーイ"))	// the base64 of this name's party holds a '+'
 			{
 				h.Run("tap tex_common_top_battle_button", "wait 60", "tap tex_common_ranking_button", "wait 30");
 				Assert.Contains("text \"ランキング\"", h.Screen());
@@ -188,7 +188,7 @@ public class MatchingTests
 				string my = h.Screen();
 				Assert.Contains("sprite tex_common_title_ranking", my);
 				Assert.Contains("text \"12\" (-2.74, 1.16)", my);
-				Assert.Contains("text \"アリス\" (-1.40, 1.17)", my);
+				Assert.Contains("text \"ゾーイ\" (-1.40, 1.17)", my);
 				Assert.Contains("text \"1500\" (4.35, 1.16)", my);
 
 				h.Run("tap tex_ranking_tab_button#2", "wait 30");
@@ -201,14 +201,14 @@ public class MatchingTests
 
 				h.Run("tap tex_common_list_page_r", "wait 30");
 				string page2 = h.Screen();
-				Assert.Contains("text \"アリス\" (-1.40, 0.75)", page2);
+				Assert.Contains("text \"ゾーイ\" (-1.40, 0.75)", page2);
 				Assert.Contains("text \"2\" (3.76, 1.99)", page2);
 				Assert.DoesNotContain("Ｐ2\"", page2);
 				s.Logged("GET server-a.example /users/myranking 200 userId=A no 12");
 
 				// a second visit draws its rows again
 				h.Run("tap tex_common_return_button", "wait 60", NORMAL, "wait 60");
-				Assert.Contains("text \"アリス\" (-1.40, 1.17)", h.Screen());
+				Assert.Contains("text \"ゾーイ\" (-1.40, 1.17)", h.Screen());
 			}
 		}
 	}
@@ -280,6 +280,28 @@ public class MatchingTests
 			Assert.Contains("text \"通信がタイムアウトしました。\\n電波の良い場所で\\nもう一度お試しください。\"", h.Screen());
 		}
 		silent.Stop();
+		// a 520 without its reason: the plain error, and the next request goes out
+		TcpListener bare = new TcpListener(IPAddress.Loopback, 0);
+		bare.Start();
+		int served = 0;
+		new Thread(() =>
+		{
+			byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 520 Unknown Error\r\nSTATUS: 520\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+			try
+			{
+				while (true) using (TcpClient c = bare.AcceptTcpClient()) { c.GetStream().Read(new byte[4096], 0, 4096); c.GetStream().Write(reply, 0, reply.Length); Interlocked.Increment(ref served); }
+			}
+			catch (Exception) { }	// stopped
+		}) { IsBackground = true }.Start();
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)bare.LocalEndpoint).Port);
+		using (Harness h = Player("A", "アリス", g => g.SetFlag(GameData.E_FLAG.FIRST_MATCHING_DIALOG, true)))
+		{
+			h.Run(TO_MATCHING);
+			Assert.Contains("text \"通信に失敗しました。\\n原因不明のエラーです。\"", h.Screen());
+			h.Run(OK, "wait 30", "tap tex_common_matching_battle_button", "wait 60");
+			Assert.Equal(2, served);
+		}
+		bare.Stop();
 	}
 
 	// Done when: A and B save a party; A finds B, fights and wins; the win goes to server-a and the battle select shows

@@ -39,6 +39,7 @@ public class TitleSaveTests
 			GameData.I.SetUnitOpenFlag(5, true);
 			GameData.I.SetTutorialSelectParty(1);
 			GameData.I.m_CurrentNormalBattleStage = 7;
+			GameData.I.SetFlag(GameData.E_FLAG.SUSPEND_BATTLE, true);	// with no suspended battle info to write
 			GameManager.I.SaveGame();
 		}
 		using (Harness h = new Harness(path))

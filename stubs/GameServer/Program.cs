@@ -126,12 +126,12 @@ namespace GameServer
 			userId = null;
 			Store store = s_Stores[host];
 
-			// 生のクエリを読む: base64の '+' を空白にしない (Uri.UnescapeDataString は %XX だけを戻す)
+			// クエリはふつうのWebサーバーと同じく読む: '+' は空白、%XX はその文字
 			Dictionary<string, string> param = new Dictionary<string, string>();
 			foreach( string part in query.Split( '&' ) ) {
 				int eq = part.IndexOf( '=' );
 				if( eq > 0 ) {
-					param[part.Substring( 0, eq )] = Uri.UnescapeDataString( part.Substring( eq + 1 ) );
+					param[part.Substring( 0, eq )] = Uri.UnescapeDataString( part.Substring( eq + 1 ).Replace( '+', ' ' ) );
 				}
 				// "=" のない部分 (GameHttpのリクエストカウンタ) は読まない
 			}

@@ -499,13 +499,13 @@ public class BattleSpStatus
 						}
 						break;
 					case SkillParam.E_VAL.SELF_LIFE_DOWN:
-						if(m_LifeCondiList[i].lifePer <= nowLifePer)
+						if(m_LifeCondiList[i].lifePer >= nowLifePer)
 						{
 							bValid = true;
 						}
 						break;
 					case SkillParam.E_VAL.SELF_LIFE_UP:
-						if(m_LifeCondiList[i].lifePer >= nowLifePer)
+						if(m_LifeCondiList[i].lifePer <= nowLifePer)
 						{
 							bValid = true;
 						}

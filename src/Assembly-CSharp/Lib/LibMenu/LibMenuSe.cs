@@ -249,6 +249,7 @@ namespace UnityLib {
             m_Name = null;
             m_bPause = false;
             m_bStopReserv = false;
+            m_Inter = new LibAudioVolumeInterporate();
 
             if(m_PlaySource != null) {
                 m_PlaySource.clip = null;
@@ -336,7 +337,7 @@ namespace UnityLib {
             }
 
             //ループしない音は再生が終わったら止める
-            if ((m_PlaySource.loop == false) && (m_PlaySource.isPlaying == false))
+            if ((m_PlaySource.loop == false) && (m_PlaySource.isPlaying == false) && (m_bPause == false))
             {
                 StopCore();
             }

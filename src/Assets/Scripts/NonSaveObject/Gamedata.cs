@@ -416,7 +416,7 @@ public string m_SuspendBattleInfo;
 
 		//Restore the suspended battle info.
 		m_SuspendBattleInfo = null;
-		if(IsFlag(E_FLAG.SUSPEND_BATTLE)) {
+		if(IsFlag(E_FLAG.SUSPEND_BATTLE) && binReader.BaseStream.Position < binReader.BaseStream.Length) {
 			m_SuspendBattleInfo = binReader.ReadString();
 		}
 

@@ -38,7 +38,7 @@ public sealed class Gacya
 
 	public static bool GacyaPlay( E_GACYA_TYPE type, int num, ref int[] idArray )
 	{
-		bool result = false;
+		bool result = true;
 
 		if( type <= E_GACYA_TYPE.NONE || type >= E_GACYA_TYPE.MAX )
 		{

@@ -60,7 +60,7 @@ namespace UnityLib
             Texture2D texture;
             LibResource.I.SearchAsset(spriteName, out texture);
             Sprite sprite = new Sprite();
-            sprite = Sprite.Create(texture, new Rect(0, 0, rect.width, rect.height),
+            sprite = Sprite.Create(texture, new Rect(rect.x, rect.y, rect.width, rect.height),
                 pivot, pixelsToUnits);
 
             m_SpriteRenderer.sprite = sprite;

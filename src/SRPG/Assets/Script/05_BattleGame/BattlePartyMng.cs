@@ -678,13 +678,13 @@ public class BattlePartyMng
 			// 貫通対象探し
 			if( true == bPiercing )
 			{
-				dist = actParty.m_Unit[no].m_Column + trgParty.m_Unit[attackTgt].m_Column;
-				distRate = actParty.m_SpStatus[no].GetDistanceSendDamageRate( dist );
-				rate = pierceRate * actAttackRate * distRate;
-
 				attackTgt = trgParty.GetRowFormationUnitNo( trgParty.m_Unit[attackTgt].m_Row, E_UNIT_FORM.BACK );
 				if( attackTgt != -1 )
 				{
+					dist = actParty.m_Unit[no].m_Column + trgParty.m_Unit[attackTgt].m_Column;
+					distRate = actParty.m_SpStatus[no].GetDistanceSendDamageRate( dist );
+					rate = pierceRate * actAttackRate * distRate;
+
 					for( int i = 0; i < trgCount; ++i )
 					{
 						if( i > 0 )

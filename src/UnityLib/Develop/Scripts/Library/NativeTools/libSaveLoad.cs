@@ -31,7 +31,7 @@ public class libSaveLoad
         string logPath = path;
         if (password != null && password != string.Empty)
         {
-            path += "?encrypt=true&password=" + password;
+            path += ((tag != null && tag != string.Empty) ? "&" : "?") + "encrypt=true&password=" + password;
         }
 
 
@@ -69,7 +69,7 @@ public class libSaveLoad
         string logPath = path;
         if (password != null && password != string.Empty)
         {
-            path += "?encrypt=true&password=" + password;
+            path += ((tag != null && tag != string.Empty) ? "&" : "?") + "encrypt=true&password=" + password;
         }
 
         LibDebugLog.Log("LoadES2  path:" + logPath);

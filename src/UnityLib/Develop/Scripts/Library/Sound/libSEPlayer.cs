@@ -147,7 +147,7 @@ namespace UnityLib
             {
                 return;
             }
-            if (m_Audios[playNo].PlaySource.isPlaying == false)
+            if (m_Audios[playNo].PlaySource.isPlaying == false && m_Audios[playNo].IsPause == false)
             {
                 return;
             }
