@@ -151,14 +151,18 @@ public class GameManager : MonoBehaviour
 		int cost = 0;
 		foreach( object obj in list )
 		{
-			Dictionary<string, object> unit = (Dictionary<string, object>)obj;
-			int row = int.Parse( unit["row"].ToString() );
-			int form = int.Parse( unit["form"].ToString() );
+			Dictionary<string, object> unit = obj as Dictionary<string, object>;
+			int row, form, id;
+			if( unit == null || !unit.ContainsKey( "row" ) || !unit.ContainsKey( "form" ) || !unit.ContainsKey( "id" )
+				|| !int.TryParse( unit["row"] + "", out row ) || !int.TryParse( unit["form"] + "", out form ) || !int.TryParse( unit["id"] + "", out id ) )
+			{
+				return true;
+			}
 			if( row < 0 || row >= Unit.ROW_MAX || form < 0 || form >= (int)E_UNIT_FORM.MAX )
 			{
 				return true;
 			}
-			Param param = ParamManager.I.GetParam( int.Parse( unit["id"].ToString() ) );
+			Param param = ParamManager.I.GetParam( id );
 			if( param != null )
 			{
 				cost += param.Rarity;

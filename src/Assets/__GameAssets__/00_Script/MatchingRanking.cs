@@ -865,6 +865,8 @@ public sealed class MatchingRanking
 				sParam.name = sName;
 				sParam.rate = sRate;
 				m_RankList[(int)ctg].Add( sParam );
+				//	自分の順位（どちらのリストでも強調する）
+				m_MyRankNo[(int)E_RANK_CTG.MY_RANK] = m_MyRankNo[(int)E_RANK_CTG.RANK_1ST] = sRankNo;
 			}
 		} else
 		if( ctg == E_RANK_CTG.RANK_1ST )

@@ -1852,10 +1852,10 @@ public class MenuBehaviour : MonoBehaviour {
                 }
                 else
                 {
-                    m_Card[j, i].m_ColorAnim.PlayAnim( nowColor, minColor, maxColor, MENU_ALL_MOVE_TIME, false );
+                    m_Card[j, i].m_ColorAnim.PlayAnim( nowColor, minColor, maxColor, frame, false );
                     if ( j == (int)E_CARD_CTG.BASE )
                     {
-                        m_CardNumFont[i].PlayColorAnim( nowColor, minColor, maxColor, MENU_ALL_MOVE_TIME, false );
+                        m_CardNumFont[i].PlayColorAnim( nowColor, minColor, maxColor, frame, false );
                     }
                 }
             }
@@ -1893,10 +1893,10 @@ public class MenuBehaviour : MonoBehaviour {
                 }
                 else
                 {
-                    m_Card[j, i].m_ColorAnim.PlayAnim( nowColor, minColor, maxColor, MENU_ALL_MOVE_TIME, false );
+                    m_Card[j, i].m_ColorAnim.PlayAnim( nowColor, minColor, maxColor, frame, false );
                     if ( j == (int)E_CARD_CTG.BASE )
                     {
-                        m_CardNumFont[i].PlayColorAnim( nowColor, minColor, maxColor, MENU_ALL_MOVE_TIME, false );
+                        m_CardNumFont[i].PlayColorAnim( nowColor, minColor, maxColor, frame, false );
                     }
                 }
 
@@ -2001,8 +2001,8 @@ public class MenuBehaviour : MonoBehaviour {
                 35,       // waku
                 40,       // rare
                 40,       // ctg
-                40,       // lv
-                40,       // lv_max
+                45,       // lv
+                45,       // lv_max
                 50,       // tone_down
                 55,       // string
         };

@@ -389,7 +389,7 @@ public sealed class VisualDictionary
                     if (m_CardStrAlphaCount >= CARD_STR_ALPHA_OUT_TIME)
                       {
                         alpha = 1.0f;
-                        m_CardStrAlphaMode = E_CARD_STR_ALPHA_MODE.OUT;
+                        m_CardStrAlphaMode = E_CARD_STR_ALPHA_MODE.WAIT_0;
                         m_CardStrAlphaCount = 0;
                       }
                     else

@@ -3,6 +3,7 @@ using UnityLib;
 using MagicTower;
 
 public class cameraRect : MonoBehaviour {
+	private static GameObject s_CopyCam = null;	// 背景カメラは一つだけ（シーンを読み直しても作り足さない）
 	void Awake () 
 	{
 			var _cam = gameObject.GetComponent<Camera>();
@@ -21,6 +22,7 @@ public class cameraRect : MonoBehaviour {
 				_cam.rect = new Rect(0.0f,(1.0f-_ofs)*0.5f,1.0f,_ofs);
 			}
 			Destroy(this);
+			if(s_CopyCam != null) return;
 	  GameObject _copyCam = new GameObject("addCamObj");
 	  _copyCam.transform.localPosition = new Vector3(0,0,-10);
 	  _copyCam.AddComponent<Camera>();
@@ -31,5 +33,6 @@ public class cameraRect : MonoBehaviour {
 		_addcam.backgroundColor = Color.black;
 		_addcam.clearFlags = CameraClearFlags.SolidColor;
 	  DontDestroyOnLoad(_copyCam);
+	  s_CopyCam = _copyCam;
 	}
 }
