@@ -234,13 +234,6 @@ public class MenuBehaviour : MonoBehaviour {
         TO_NORMAL_COST_FORMATION_BUTTON,                        // 通常コスト用編成に行くボタン
         MAX,
 
-        // 別名 (基準 + オフセットで使う)
-        CARD_WAKU_DEF = CARD_WAKU_0,
-        CARD_BASE_FLAME_DEF = CARD_BASE_0,
-        CARD_COST1 = CARD_RARE_1,
-        CARD_OFFE = CARD_UNIT_CTG_S,
-        UNIT_INFO_ATTACK_TYPE_GROUND = UNIT_INFO_ATTACK_TYPE_LONG_1,
-
     }
 
     public enum E_UI

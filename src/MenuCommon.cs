@@ -271,25 +271,25 @@ public class MenuCommon
 			int attrNo = (int)param.Attr;
 			if( libWaku != null )
 			{
-				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_WAKU_DEF + attrNo );
+				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_WAKU_0 + attrNo );
 				libWaku.SetSprite( sprite );
 				libWaku.SetPos( toneNumPos );
 			}
 			if( libBase != null )
 			{
-				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_BASE_FLAME_DEF + attrNo );
+				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_BASE_0 + attrNo );
 				libBase.SetSprite( sprite );
 				libBase.SetPos( new Vector3( basePos.x - 0.13f, basePos.y + 0.13f, basePos.z ) );
 			}
 			if( libRare != null )
 			{
-				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_COST1 + (int)(param.Rarity - 1) );
+				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_RARE_1 + (int)(param.Rarity - 1) );
 				libRare.SetSprite( sprite );
 				libRare.SetPos( new Vector3( toneNumPos.x + 0.17f, toneNumPos.y + 0.48f, basePos.z ) );
 			}
 			if( libCtg != null )
 			{
-				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_OFFE + (int)param.Ctg );
+				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_UNIT_CTG_S + (int)param.Ctg );
 				libCtg.SetSprite( sprite );
 				libCtg.SetPos( new Vector3( toneNumPos.x + 0.18f, toneNumPos.y - 0.18f, basePos.z ) );
 			}

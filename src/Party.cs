@@ -377,7 +377,7 @@ public class Party
 			int count = libMath.Clamp( m_SpStatus[i].GetAttackCount(), 1, 4 );
 			if( m_Param[i].Ctg == Unit.E_UNIT_CTG.LONG )
 			{
-				m_Unit[i].PlayAnim( E_UNIT_ANIM.RUN_1 + ( count - 1 ), false );
+				m_Unit[i].PlayAnim( E_UNIT_ANIM.ATTACK_LONG + ( count - 1 ), false );
 				Unit.E_LONG_ATK_OBJ obj = m_Param[i].LongAtkObj;
 				if( obj == Unit.E_LONG_ATK_OBJ.ARROW_00 || obj == Unit.E_LONG_ATK_OBJ.GUN_00 )
 				{
@@ -390,7 +390,7 @@ public class Party
 			}
 			else
 			{
-				m_Unit[i].PlayAnim( ( count > 1 ) ? E_UNIT_ANIM.SLAUGHTER_2 : E_UNIT_ANIM.SLAUGHTER_1, false );
+				m_Unit[i].PlayAnim( ( count > 1 ) ? E_UNIT_ANIM.ATTACK_SHORT_2 : E_UNIT_ANIM.ATTACK_SHORT, false );
 				if( m_Param[i].Ctg == Unit.E_UNIT_CTG.MIDDLE )
 				{
 					mng.m_bMiddleAttackSe = true;

@@ -9,8 +9,6 @@ public class Unit
 		SHORT,
 		MIDDLE,
 		LONG,
-
-		NEAR = SHORT,
 	};
 
 	private static readonly string UNIT_FIRST_NAME = "unit/tex_unit_";
@@ -134,15 +132,15 @@ public class Unit
 					new LibSetSpriteAnimData( animSprites[1], 20 ),
 				};
 				break;
-			case E_UNIT_ANIM.RUN_1:
-			case E_UNIT_ANIM.RUN_2:
-			case E_UNIT_ANIM.RUN_3:
-			case E_UNIT_ANIM.RUN_4:
+			case E_UNIT_ANIM.ATTACK_LONG:
+			case E_UNIT_ANIM.ATTACK_LONG_2:
+			case E_UNIT_ANIM.ATTACK_LONG_3:
+			case E_UNIT_ANIM.ATTACK_LONG_4:
 				animSprites[0] = Sprite.Create( texture, new Rect(0, 128, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 				animSprites[1] = Sprite.Create( texture, new Rect(0, 0, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 				animSprites[2] = Sprite.Create( texture, new Rect(128, 128, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 
-				if ((E_UNIT_ANIM)i == E_UNIT_ANIM.RUN_1)
+				if ((E_UNIT_ANIM)i == E_UNIT_ANIM.ATTACK_LONG)
 				{
 					animDatas = new LibSetSpriteAnimData[3]{
 						new LibSetSpriteAnimData( animSprites[0], 4 ),
@@ -150,7 +148,7 @@ public class Unit
 						new LibSetSpriteAnimData( animSprites[2], 4 ),
 					};
 				}
-				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.RUN_2)
+				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.ATTACK_LONG_2)
 				{
 					animDatas = new LibSetSpriteAnimData[5]{
 						new LibSetSpriteAnimData( animSprites[0], 4 ),
@@ -160,7 +158,7 @@ public class Unit
 						new LibSetSpriteAnimData( animSprites[2], 4 ),
 					};
 				}
-				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.RUN_3)
+				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.ATTACK_LONG_3)
 				{
 					animDatas = new LibSetSpriteAnimData[7]{
 						new LibSetSpriteAnimData( animSprites[0], 4 ),
@@ -172,7 +170,7 @@ public class Unit
 						new LibSetSpriteAnimData( animSprites[2], 4 ),
 					};
 				}
-				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.RUN_4)
+				else if ((E_UNIT_ANIM)i == E_UNIT_ANIM.ATTACK_LONG_4)
 				{
 					animDatas = new LibSetSpriteAnimData[9]{
 						new LibSetSpriteAnimData( animSprites[0], 4 ),
@@ -187,13 +185,13 @@ public class Unit
 					};
 				}
 				break;
-			case E_UNIT_ANIM.SLAUGHTER_1:
-			case E_UNIT_ANIM.SLAUGHTER_2:
+			case E_UNIT_ANIM.ATTACK_SHORT:
+			case E_UNIT_ANIM.ATTACK_SHORT_2:
 				animSprites[0] = Sprite.Create( texture, new Rect(0, 128, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 				animSprites[1] = Sprite.Create( texture, new Rect(0, 0, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 				animSprites[2] = Sprite.Create( texture, new Rect(128, 128, 128, 128), LibSprite.CENTER_PIVOT, GameManager.BASE_SPRITE_PIXEL_TO_UNITS );
 
-				if ((E_UNIT_ANIM)i == E_UNIT_ANIM.SLAUGHTER_1)
+				if ((E_UNIT_ANIM)i == E_UNIT_ANIM.ATTACK_SHORT)
 				{
 					animDatas = new LibSetSpriteAnimData[5]{
 						new LibSetSpriteAnimData( animSprites[0], 4 ),
@@ -479,7 +477,7 @@ public class Unit
 		if ( bAhead )
 		{
 			m_MoveGlPos = m_MoveStPos;
-			if ( m_Side == E_UNIT_SIDE.LEFT )
+			if ( m_Side == E_UNIT_SIDE.PLAYER )
 			{
 				m_MoveGlPos.x -= 0.36f;
 			}

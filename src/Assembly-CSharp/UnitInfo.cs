@@ -574,7 +574,7 @@ public class UnitInfo {
 						sprite = MenuBehaviour.I.GetSprite((MenuBehaviour.E_SPRITE)(((int)MenuBehaviour.E_SPRITE.UNIT_INFO_ATTACK_TYPE_SHORT) + ctg));
 					}
 					else {
-						sprite = MenuBehaviour.I.GetSprite((MenuBehaviour.E_SPRITE)(((int)MenuBehaviour.E_SPRITE.UNIT_INFO_ATTACK_TYPE_GROUND) + param.Target));
+						sprite = MenuBehaviour.I.GetSprite((MenuBehaviour.E_SPRITE)(((int)MenuBehaviour.E_SPRITE.UNIT_INFO_ATTACK_TYPE_LONG_1) + param.Target));
 					}
 					m_UI[(int)eui].SetSprite( sprite );
 				}

@@ -940,7 +940,7 @@ public class BattleBehaviour : MonoBehaviour {
                         GameData.I.SetVal( GameData.E_VAL.COST_MATCHING_LOSE_SEND_RSV_COUNT, resultCnt - 1 );
                     }
                     
-                    if( winSide == E_UNIT_SIDE.PLAYERS ) {
+                    if( winSide == E_UNIT_SIDE.PLAYER ) {
                         m_bSuspendBtlEnable = false;
                         m_State = E_STATE.WIN_PLAYER;
                         m_UI[(int)E_UI.WIN_00].m_GameObject.SetActive(true);

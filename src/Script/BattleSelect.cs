@@ -1602,7 +1602,7 @@ public class BattleSelect
 		if( bStart ){
 			m_GameObject.SetActive( true );
 			if( bInTop ){
-				if( GameManager.I.m_MenuReturnPos == GameManager.E_MENU_RETURN_POS.NORMAL_BATTE ){
+				if( GameManager.I.m_MenuReturnPos == GameManager.E_MENU_RETURN_POS.NORMAL_BATTLE ){
 					SetMove(BattleSelect.E_STATE.BATTLE_RETURN_NORMAL_BATTLE);
 				}else
 				if( GameManager.I.m_MenuReturnPos == GameManager.E_MENU_RETURN_POS.BATTLE_SELECT ){

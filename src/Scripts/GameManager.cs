@@ -31,7 +31,6 @@ public class GameManager : MonoBehaviour
 		NORMAL_BATTLE,
 		TECHNICAL_BATTLE,
 
-		NORMAL_BATTE = NORMAL_BATTLE,
 		MATCHING_BATTLE = BATTLE_SELECT,
 	}
 

@@ -333,7 +333,7 @@ public class BattleSpStatus
 			// 条件
 			if (m_DamageReduction[i].val != SkillParam.E_VAL.NONE)
 			{
-				if (m_DamageReduction[i].val == SkillParam.E_VAL.NEAR_UNIT && unitCtg == Unit.E_UNIT_CTG.NEAR)
+				if (m_DamageReduction[i].val == SkillParam.E_VAL.NEAR_UNIT && unitCtg == Unit.E_UNIT_CTG.SHORT)
 				{
 					able = true;
 				}

@@ -6,9 +6,6 @@ public enum E_UNIT_SIDE
     ENEMY,
 
     MAX,
-
-    PLAYERS = PLAYER,
-    LEFT = PLAYER,     // プレイヤー側は左へ進む
 }
 public enum E_UNIT_FORM
 {
@@ -37,11 +34,4 @@ public enum E_UNIT_ANIM
 
 
     MAX,
-
-    RUN_1 = ATTACK_LONG,
-    RUN_2 = ATTACK_LONG_2,
-    RUN_3 = ATTACK_LONG_3,
-    RUN_4 = ATTACK_LONG_4,
-    SLAUGHTER_1 = ATTACK_SHORT,
-    SLAUGHTER_2 = ATTACK_SHORT_2,
 }
