@@ -91,20 +91,20 @@ public sealed class Gacya
 					int get_id = ParamManager.I.GetRandomUnitId(rare+1);
 					while(true)
 					{
-						bool retry = true;
+						bool accepted = true;
 						if( !GameData.I.IsFlag(GameData.E_FLAG.NORMAL_BATTLE_01_ALL_CLEAR) )
 						{
 							for( int r = 0;r < NORMAL_BATTLE_01_ALL_CLEAR_UNIT.Length;r++ )
 							{
 								if( NORMAL_BATTLE_01_ALL_CLEAR_UNIT[r] == get_id )
 								{
-									retry = false;
+									accepted = false;
 									LibDebugLog.Log("\tAllClearUnit Choice Retry : " + get_id);
 									get_id = ParamManager.I.GetRandomUnitId(rare+1);
 								}
 							}
 						}
-						if( retry )
+						if( accepted )
 						{
 							break;
 						}
