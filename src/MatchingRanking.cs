@@ -673,10 +673,10 @@ public sealed class MatchingRanking
 					(m_RankCtg == E_RANK_CTG.MY_RANK && sAnimUi2[sCnt] == E_UI.RANKING_RANK1ST_BUTTON)
 					||( m_RankCtg == E_RANK_CTG.RANK_1ST && sAnimUi2[sCnt] == E_UI.RANKING_MYRANK_BUTTON)
 				) {
-					Color sColOn = new Color( TAB_DISABLE_COL.r, TAB_DISABLE_COL.g, TAB_DISABLE_COL.b, 0.0f );
-					Color sColOff = new Color( TAB_DISABLE_COL.r, TAB_DISABLE_COL.g, TAB_DISABLE_COL.b, 1.0f );
+					Color sColOff = new Color( TAB_DISABLE_COL.r, TAB_DISABLE_COL.g, TAB_DISABLE_COL.b, 0.0f );
+					Color sColOn = new Color( TAB_DISABLE_COL.r, TAB_DISABLE_COL.g, TAB_DISABLE_COL.b, 1.0f );
 					m_UI[(int)sAnimUi2[sCnt]].m_ColorAnim.PlayAnim(
-						sColOff, sColOff, sColOn, MenuBehaviour.MENU_ALL_MOVE_TIME, false );
+						sColOn, sColOn, sColOff, MenuBehaviour.MENU_ALL_MOVE_TIME, false );
 				} else {
 					m_UI[(int)sAnimUi2[sCnt]].m_ColorAnim.PlayAnim( col3, col3, col4, MenuBehaviour.MENU_ALL_MOVE_TIME, false );
 				}
