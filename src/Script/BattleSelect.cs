@@ -1124,7 +1124,7 @@ public class BattleSelect
 					{
 						if (WWWWrapper.I.IsWWWScucess)
 						{
-							bool first = true;
+							bool bAllSent = true;
 							//パーティ送信.
 							if (GameData.I.IsFlag (GameData.E_FLAG.MATCHING_PARTY_SEND)) {
 								GameData.I.SetFlag (GameData.E_FLAG.MATCHING_PARTY_SEND, false);
@@ -1132,7 +1132,7 @@ public class BattleSelect
 								
 								//同時にローコスト部隊も送る.
 								if( GameData.I.IsFlag( GameData.E_FLAG. COST_MATCHING_PARTY_SEND)){
-									first = false;
+									bAllSent = false;
 									int PartyNo =  GameData.COST_MATCHING_PARTY_NO;
 									Dictionary<string, object> json2;
 									json2 = GameData.I.CreatePartyJsonData (PartyNo);
@@ -1144,7 +1144,7 @@ public class BattleSelect
 								GameManager.I.SaveGame ();
 							}
 							
-							if( first ){
+							if( bAllSent ){
 								m_State = m_NextState;
 								
 								if (m_State == E_STATE.MATCHING_WAIT) {
@@ -2504,7 +2504,7 @@ public class BattleSelect
 		m_UI[(int)E_UI.NORMAL_BATTLE_CURRENT_ICON].m_ColorAnim.StopAnim = true;
 
 		UnityEngine.Sprite AreaIconSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_AREA_1_ICON + m_CurrentBattleWorld);
-		UnityEngine.Sprite ScopeSpr = (m_CurrentBattleWorld == NORMAL_BATTLE_WORLD_NUM[(int)m_NormalBattleCtg]-1) ? MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BOSS_2_ICON)
+		UnityEngine.Sprite BossIconSpr = (m_CurrentBattleWorld == NORMAL_BATTLE_WORLD_NUM[(int)m_NormalBattleCtg]-1) ? MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BOSS_2_ICON)
 			: MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BOSS_1_ICON);
 		UnityEngine.Sprite LockIconSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BLACK_ICON);
 		UnityEngine.Sprite KeyIconSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_KEY_1_ICON);
@@ -2522,7 +2522,7 @@ public class BattleSelect
 			AreaIconSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.TECHNICAL_BATTLE_AREA_ICON_01);
 			
 			// 敵もボス２に固定.
-			ScopeSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BOSS_2_ICON);
+			BossIconSpr = MenuBehaviour.I.GetSprite(MenuBehaviour.E_SPRITE.NORMAL_BATTLE_BOSS_2_ICON);
 		}
 
 		//クエスト名などの表示.
@@ -2571,7 +2571,7 @@ public class BattleSelect
 				UIPos.y += UIMove.y;
 			}
 
-			bool bFontActive = false;
+			bool bKeyActive = false;
 
 
 			m_UI[(int)E_UI.NORMAL_BATTLE_AREA_ICON_01 + i].m_GameObject.transform.parent = m_UI[(int)E_UI.NORMAL_BATTLE_WINDOW].m_GameObject.transform;
@@ -2619,11 +2619,11 @@ public class BattleSelect
 			if( i == NORMAL_BATTLE_WORLD_STAGE_MAX - 1 ){
 
 				// ボス戦.
-				m_UI[(int)E_UI.NORMAL_BATTLE_AREA_ICON_01 + i].SetSprite( ScopeSpr );
+				m_UI[(int)E_UI.NORMAL_BATTLE_AREA_ICON_01 + i].SetSprite( BossIconSpr );
 				if( m_StageIconCtg[i] == E_STAGE_ICON_CTG.LOCK_00 )
 				{
 					m_UI[(int)E_UI.NORMAL_BATTLE_KEY_ICON_01 + i].SetSprite( KeyIconSpr2 );
-					bFontActive = true;
+					bKeyActive = true;
 				}
 				else
 				if (m_StageIconCtg[i] == E_STAGE_ICON_CTG.OPEN_CURRENT)
@@ -2646,7 +2646,7 @@ public class BattleSelect
 				if( m_StageIconCtg[i] == E_STAGE_ICON_CTG.LOCK_00 )
 				{
 					m_UI[(int)E_UI.NORMAL_BATTLE_KEY_ICON_01 + i].SetSprite( KeyIconSpr );
-					bFontActive = true;
+					bKeyActive = true;
 				}
 				else
 				if (m_StageIconCtg[i] == E_STAGE_ICON_CTG.OPEN_CURRENT)
@@ -2659,7 +2659,7 @@ public class BattleSelect
 			}
 
 
-			if (bFontActive)
+			if (bKeyActive)
 			{
 				m_UI[(int)E_UI.NORMAL_BATTLE_KEY_ICON_01 + i].m_GameObject.SetActive(true);
 
