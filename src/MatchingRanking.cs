@@ -616,7 +616,7 @@ public sealed class MatchingRanking
 
 			for( int sCnt=0; sCnt<sAnimUi1.Length; sCnt++ )
 			{
-				if( (int)sAnimUi1[sCnt] != (int)E_UI.RANKING_WINDOW )
+				if( sAnimUi1[sCnt] != E_UI.RANKING_WINDOW )
 				{
 					m_UI[(int)sAnimUi1[sCnt]].m_GameObject.transform.parent = m_UI[(int)E_UI.RANKING_WINDOW].m_GameObject.transform;
 				}
