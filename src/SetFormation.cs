@@ -268,7 +268,7 @@ public class SetFormation
 			110,	// PARTY_SELECT_INFO_TITLE
 			110,	// PARTY_SELECT_INFO
 		};
-		int[] font_basic_layer	= new int[]
+		int[] font_text_max	= new int[]
 		{
 			10,			// PARTY_SELECT_INFO_TITLE
 			64,		// PARTY_SELECT_INFO
@@ -285,11 +285,11 @@ public class SetFormation
 		};
 
 
-		m_Font					= new libFontDraw[ font_basic_layer.Length ];
+		m_Font					= new libFontDraw[ font_text_max.Length ];
 
 		for( int s = 0; s < m_Font.Length; s ++ )
 		{
-			m_Font[s]				= new libFontDraw( "font" + s, font_basic_layer[s], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_GameObject, true );
+			m_Font[s]				= new libFontDraw( "font" + s, font_text_max[s], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_GameObject, true );
 			m_Font[s].SetSortingLayerName( sorting_layer_name_fonts[s] );
 			m_Font[s].SetSortingOrder( sorting_order_fonts[s] );
 			m_Font[s].ALIGN			= align_ary[s];
@@ -2148,21 +2148,21 @@ public class SetFormation
 				}
 
 				//スプライトチェック
-				LibSprite collision_spiryte		= MenuBehaviour.I.GetUnitSprite( MenuBehaviour.E_CARD_CTG.BASE, p );
+				LibSprite collision_sprite		= MenuBehaviour.I.GetUnitSprite( MenuBehaviour.E_CARD_CTG.BASE, p );
 
 				//非表示になっている場合はチェックしない
-				if( !collision_spiryte.m_GameObject.activeInHierarchy ){
+				if( !collision_sprite.m_GameObject.activeInHierarchy ){
 					continue;
 				}
 
 				//重なっているカードだった場合はそれを入れ替える対象状態にしる
-				if( collision_spiryte.IsRectCheck( world_pos ) ){
+				if( collision_sprite.IsRectCheck( world_pos ) ){
 					new_index		= p;
 
 					//選択状態に入れ替える
 					m_UI[ (int)E_UI.FORMATION_CHANGE_UNIT_ICON ].m_GameObject.SetActive( true );
 
-					m_UI[ (int)E_UI.FORMATION_CHANGE_UNIT_ICON ].SetPos( collision_spiryte.GetPos() );
+					m_UI[ (int)E_UI.FORMATION_CHANGE_UNIT_ICON ].SetPos( collision_sprite.GetPos() );
 
 					break;
 				}
