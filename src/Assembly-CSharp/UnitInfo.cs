@@ -398,7 +398,7 @@ public class UnitInfo {
 		case E_STATE.OUT_FADE_OUT_WAIT:
 			if( FadeBehaviour.I.IsFadeEnd() == true ) {
 				m_State = E_STATE.OUT_FADE_IN;
-				UnitInfoEnable();
+				UnitInfoDisable();
 				if(m_UnitInfoCb != null) m_UnitInfoCb( false );
 			}
 			break;
@@ -617,7 +617,7 @@ public class UnitInfo {
 		#endregion
 	}
 
-	private void UnitInfoEnable() {
+	private void UnitInfoDisable() {
 		m_bTouchStart = false;
 
 		for( int i = 0; i < m_UI.Length; i++ ) {
