@@ -331,9 +331,7 @@ public class UnitInfo {
 			m_NumFont[i].SetSortingOrder( sortOrder_num[i] );
 			m_NumFont[i].ALIGN = align_num[i];
 
-			Vector2 mar;
-			mar = LibFontDic.DEF_MERGIN[(int)numFontCtg[i]];
-			m_NumFont[i].SetMergin( mar );
+			m_NumFont[i].SetMergin( LibFontDic.DEF_MERGIN[(int)numFontCtg[i]] );
 		}
 		#endregion
 
