@@ -411,7 +411,7 @@ public sealed class VisualDictionary
                 }
             }
 
-          LibSprite[] tmp_touch_sprite = new LibSprite[]{
+          LibSprite[] touch_sprite_ary = new LibSprite[]{
             m_UI[(int)E_UI.LIST_PAGE_L],
             m_UI[(int)E_UI.LIST_PAGE_R],
             MenuBehaviour.I.GetSprite( MenuBehaviour.E_UI.RETURN_BUTTON ),
@@ -447,17 +447,17 @@ public sealed class VisualDictionary
             MenuBehaviour.I.GetUnitSprite( MenuBehaviour.E_CARD_CTG.BASE, 23 )
             };
 
-          bool bTmpTouchStart = m_bTouchStart;
+          bool bPrevTouchStart = m_bTouchStart;
           int tmp_touch_no = m_TouchButtonNo;
 
           bool bColliderHit = GameManager.SpriteCollider2dCheck( GameManager.I.CameraObject,
-                                                                 tmp_touch_sprite,
+                                                                 touch_sprite_ary,
                                                                  ref m_bTouchStart,
                                                                  ref tmp_touch_no,
                                                                  true );
           
           // タッチ始めた瞬間
-          if ( bTmpTouchStart==false && m_bTouchStart==true )
+          if ( bPrevTouchStart==false && m_bTouchStart==true )
             {
               //画面タッチした値保持
               m_bTouchUnit     = false;
@@ -470,15 +470,15 @@ public sealed class VisualDictionary
               if ( bColliderHit==true )
                 {
                   // ボタンならユニットのタッチとしない
-                  if ( tmp_touch_sprite[m_TouchButtonNo]==MenuBehaviour.I.GetSprite(MenuBehaviour.E_UI.RETURN_BUTTON)
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_L]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_R]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_SORT_BUTTON]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_HAZUSU_BUTTON]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_ALL_BUTTON]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_SHORT_BUTTON]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_MIDDLE_BUTTON]
-                       || tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_LONG_BUTTON] )
+                  if ( touch_sprite_ary[m_TouchButtonNo]==MenuBehaviour.I.GetSprite(MenuBehaviour.E_UI.RETURN_BUTTON)
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_L]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_R]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_SORT_BUTTON]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_HAZUSU_BUTTON]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_ALL_BUTTON]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_SHORT_BUTTON]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_MIDDLE_BUTTON]
+                       || touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_LONG_BUTTON] )
                     {
                       ;//何もしない
                     }
@@ -487,10 +487,10 @@ public sealed class VisualDictionary
                       for( int i=0; i<MenuBehaviour.CARD_MAX; i++ )
                         {
                           if ( i>=m_DicListDrawNum ) break;
-                          if ( tmp_touch_sprite[m_TouchButtonNo]==MenuBehaviour.I.GetUnitSprite(MenuBehaviour.E_CARD_CTG.BASE, i) )
+                          if ( touch_sprite_ary[m_TouchButtonNo]==MenuBehaviour.I.GetUnitSprite(MenuBehaviour.E_CARD_CTG.BASE, i) )
                             {
                               // 「図鑑にはあるけれど未だ開放されていないユニット」だったら切る
-                              if ( tmp_touch_sprite[m_TouchButtonNo].GetSprite()==MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.ZUKAN_UNKNOWN ) )
+                              if ( touch_sprite_ary[m_TouchButtonNo].GetSprite()==MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.ZUKAN_UNKNOWN ) )
                                 {
                                   break;
                                 }
@@ -505,26 +505,26 @@ public sealed class VisualDictionary
                 }
             }
           // タッチ終わった瞬間
-          else if ( bTmpTouchStart==true && m_bTouchStart==false )
+          else if ( bPrevTouchStart==true && m_bTouchStart==false )
             {
               // 当たり判定にヒットしたならば
               if ( bColliderHit==true )
                 {
                   // 戻るボタン
-                  if ( tmp_touch_sprite[m_TouchButtonNo]==MenuBehaviour.I.GetSprite( MenuBehaviour.E_UI.RETURN_BUTTON ) )
+                  if ( touch_sprite_ary[m_TouchButtonNo]==MenuBehaviour.I.GetSprite( MenuBehaviour.E_UI.RETURN_BUTTON ) )
                     {
                       libSEPlayer.Play( GameSound.GetSeName(E_SE_ID.CANCEL), LibAudioUtility.SE_VOLUME_RATE_MAX, false, 0 );
                       SetMove( E_STATE.VISUAL_DIC_TO_RETURN );
                     }
                   // ページめくり
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_L] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_L] )
                     {
                       libSEPlayer.Play( GameSound.GetSeName(E_SE_ID.OK), LibAudioUtility.SE_VOLUME_RATE_MAX, false, 0 );
                       AddZukanPage( -1, false );
                       m_CardStrAlphaMode = E_CARD_STR_ALPHA_MODE.WAIT_0;
                       m_CardStrAlphaCount = 0;
                     }
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_R] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_PAGE_R] )
                     {
                       libSEPlayer.Play( GameSound.GetSeName(E_SE_ID.OK), LibAudioUtility.SE_VOLUME_RATE_MAX, false, 0 );
                       AddZukanPage( 1, false );
@@ -532,13 +532,13 @@ public sealed class VisualDictionary
                       m_CardStrAlphaCount = 0;
                     }
                   // ソートボタン
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_SORT_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_SORT_BUTTON] )
                     {
                       libSEPlayer.Play( GameSound.GetSeName(E_SE_ID.OK), LibAudioUtility.SE_VOLUME_RATE_MAX, false, 0 );
                       SortButtonExec();
                     }
                   // 解除ボタン
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_HAZUSU_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.LIST_HAZUSU_BUTTON] )
                     {
                       if ( m_FormationChangeCurrentNo>=0 )
                         {
@@ -548,7 +548,7 @@ public sealed class VisualDictionary
                         }
                     }
                   // カテゴリータブ
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_ALL_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_ALL_BUTTON] )
                     {
                       if ( m_NowDicListCtg!=E_LIST_CTG.ALL )
                         {
@@ -556,7 +556,7 @@ public sealed class VisualDictionary
                           ChangeDrawCtg( E_LIST_CTG.ALL );
                         }
                     }
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_SHORT_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_SHORT_BUTTON] )
                     {
                       if ( m_NowDicListCtg!=E_LIST_CTG.SHORT )
                         {
@@ -564,7 +564,7 @@ public sealed class VisualDictionary
                           ChangeDrawCtg( E_LIST_CTG.SHORT );
                         }
                     }
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_MIDDLE_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_MIDDLE_BUTTON] )
                     {
                       if ( m_NowDicListCtg!=E_LIST_CTG.MIDDLE )
                         {
@@ -572,7 +572,7 @@ public sealed class VisualDictionary
                           ChangeDrawCtg( E_LIST_CTG.MIDDLE );
                         }
                     }
-                  else if ( tmp_touch_sprite[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_LONG_BUTTON] )
+                  else if ( touch_sprite_ary[m_TouchButtonNo]==m_UI[(int)E_UI.TAB_LONG_BUTTON] )
                     {
                       if ( m_NowDicListCtg!=E_LIST_CTG.LOMG )
                         {
@@ -587,7 +587,7 @@ public sealed class VisualDictionary
                       for( int i=0; i<MenuBehaviour.CARD_MAX; i++ )
                         {
                           if ( i>=m_DicListDrawNum ) break;
-                          if ( tmp_touch_sprite[m_TouchButtonNo]==MenuBehaviour.I.GetUnitSprite(MenuBehaviour.E_CARD_CTG.BASE, i) )
+                          if ( touch_sprite_ary[m_TouchButtonNo]==MenuBehaviour.I.GetUnitSprite(MenuBehaviour.E_CARD_CTG.BASE, i) )
                             {
                               //----------
                               // フォーメーションから来たならば
@@ -646,7 +646,7 @@ public sealed class VisualDictionary
                     }
                 }
             }
-          else if ( bTmpTouchStart==true && m_bTouchUnit==true && m_TouchUnitIndex!=-1 )
+          else if ( bPrevTouchStart==true && m_bTouchUnit==true && m_TouchUnitIndex!=-1 )
             {
               // ボタン上にいなくなったらキャンセル
               if ( m_TouchButtonNo==tmp_touch_no )
@@ -1165,9 +1165,9 @@ public sealed class VisualDictionary
       {
         if (m_DicListArray[i].Count > 0)
           {
-            float sa = (float)m_DicListArray[i].Count / (float)MenuBehaviour.CARD_MAX;
+            float exact_page_num = (float)m_DicListArray[i].Count / (float)MenuBehaviour.CARD_MAX;
             m_DicListPageMaxArray[i] = m_DicListArray[i].Count / MenuBehaviour.CARD_MAX;
-            if (sa > m_DicListPageMaxArray[i]) m_DicListPageMaxArray[i]++;
+            if (exact_page_num > m_DicListPageMaxArray[i]) m_DicListPageMaxArray[i]++;
           }
       }
   }
