@@ -1434,9 +1434,9 @@ public sealed class VisualDictionary
   private void SortButtonExec()
   {
     m_ListSort = (E_LIST_SORT)((int)m_ListSort + 1);
-    if ((int)m_ListSort >= (int)E_LIST_SORT.MAX) m_ListSort = E_LIST_SORT.ID;
+    if (m_ListSort >= E_LIST_SORT.MAX) m_ListSort = E_LIST_SORT.ID;
 
-    if ((int)m_ListSort == (int)E_LIST_SORT.ID)//ID
+    if (m_ListSort == E_LIST_SORT.ID)//ID
       {
         if ( m_bFormationMode )
           {
@@ -1556,7 +1556,7 @@ public sealed class VisualDictionary
   {
     E_LIST_SORT now = m_ListSort;
     E_LIST_SORT next = (E_LIST_SORT)((int)m_ListSort + 1);
-    if ((int)next >= (int)E_LIST_SORT.MAX) next = E_LIST_SORT.ID;
+    if (next >= E_LIST_SORT.MAX) next = E_LIST_SORT.ID;
     //
     MenuBehaviour.E_SPRITE[] sprite_id = new MenuBehaviour.E_SPRITE[]{
       MenuBehaviour.E_SPRITE.LIST_SORT_CTG_ID,
