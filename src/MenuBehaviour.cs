@@ -741,14 +741,14 @@ public class MenuBehaviour : MonoBehaviour {
         {
             int char_num = 11;
             if( !FONT_DIC_CHAR[i]) { char_num = 10; }
-            Sprite[] spliteTemp = new Sprite[char_num]; 
+            Sprite[] spriteTemp = new Sprite[char_num]; 
             for(int j = 0; j < char_num; j++)
             {
                 string name = FONT_DIC_NAME[i] + string.Format("{0:D2}", j);
-                LibResource.I.SearchAsset<Sprite>( name, out spliteTemp[j]);
+                LibResource.I.SearchAsset<Sprite>( name, out spriteTemp[j]);
             }
 
-            LibFontDic dic = LibFontDic.CalcNumber( spliteTemp, FONT_DIC_WIDHT[i], FONT_DIC_HEIGHT[i] );
+            LibFontDic dic = LibFontDic.CalcNumber( spriteTemp, FONT_DIC_WIDHT[i], FONT_DIC_HEIGHT[i] );
             LibFontDic.SetFontDic( FONT_DIC_CTG[i], dic );
         }
 
@@ -1544,8 +1544,8 @@ public class MenuBehaviour : MonoBehaviour {
                         break;
                 }
 
-                Vector3 ppp = m_UI[(int)E_UI.TUTORIAL_ARROW].GetPos();
-                ppp.x = m_TutorialArrowPosX + work_x;
+                Vector3 arrowPos = m_UI[(int)E_UI.TUTORIAL_ARROW].GetPos();
+                arrowPos.x = m_TutorialArrowPosX + work_x;
 
                 if ( m_bTutorialArrowDragMove )
                 {
@@ -1555,11 +1555,11 @@ public class MenuBehaviour : MonoBehaviour {
                         m_TutorialArrowDragMoveCnt = 0;
                     }
 
-                    ppp.x = m_TutorialArrowPosX;
-                    ppp.y = libMath.VelocityFloat( m_TutorialArrowDragStartY, m_TutorialArrowDragEndY, m_TutorialArrowDragMoveCnt, m_TutorialArrowDragMaxCnt );
+                    arrowPos.x = m_TutorialArrowPosX;
+                    arrowPos.y = libMath.VelocityFloat( m_TutorialArrowDragStartY, m_TutorialArrowDragEndY, m_TutorialArrowDragMoveCnt, m_TutorialArrowDragMaxCnt );
                 }
 
-                m_UI[(int)E_UI.TUTORIAL_ARROW].SetPos( ppp );
+                m_UI[(int)E_UI.TUTORIAL_ARROW].SetPos( arrowPos );
 
             }
             m_UI[i].Update();
@@ -1676,25 +1676,25 @@ public class MenuBehaviour : MonoBehaviour {
     public void SetTitleAlpha ( bool bIn )
     {
         Color NowColor;
-        Color EndClor;
+        Color EndColor;
         if ( bIn )
         {
             NowColor = new Color( 1f, 1f, 1f, 0f );
-            EndClor = new Color( 1f, 1f, 1f, 1f );
+            EndColor = new Color( 1f, 1f, 1f, 1f );
         }
         else
         {
             NowColor = new Color( 1f, 1f, 1f, 1f );
-            EndClor = new Color( 1f, 1f, 1f, 0f );
+            EndColor = new Color( 1f, 1f, 1f, 0f );
         }
 
         m_UI[(int)E_UI.TITLE_OBI].m_GameObject.SetActive( true );
         m_UI[(int)E_UI.TITLE_OBI].SetPos( new Vector3( -4.88f, 0.27f, 0 ) );
-        m_UI[(int)E_UI.TITLE_OBI].m_ColorAnim.PlayAnim( NowColor, NowColor, EndClor, MENU_ALL_ALPHA_TIME, false );
+        m_UI[(int)E_UI.TITLE_OBI].m_ColorAnim.PlayAnim( NowColor, NowColor, EndColor, MENU_ALL_ALPHA_TIME, false );
 
         m_UI[(int)E_UI.TITLE_NAME].m_GameObject.SetActive( true );
         m_UI[(int)E_UI.TITLE_NAME].SetPos( new Vector3( -4.88f, 0.27f, 0 ) );
-        m_UI[(int)E_UI.TITLE_NAME].m_ColorAnim.PlayAnim( NowColor, NowColor, EndClor, MENU_ALL_ALPHA_TIME, false );
+        m_UI[(int)E_UI.TITLE_NAME].m_ColorAnim.PlayAnim( NowColor, NowColor, EndColor, MENU_ALL_ALPHA_TIME, false );
     }
 
     /**
@@ -1704,20 +1704,20 @@ public class MenuBehaviour : MonoBehaviour {
     public void SetReturnButtonAlpha ( bool bIn )
     {
         Color NowColor;
-        Color EndClor;
+        Color EndColor;
         if ( bIn )
         {
             NowColor = new Color( 1f, 1f, 1f, 0f );
-            EndClor = new Color( 1f, 1f, 1f, 1f );
+            EndColor = new Color( 1f, 1f, 1f, 1f );
         }
         else
         {
             NowColor = new Color( 1f, 1f, 1f, 1f );
-            EndClor = new Color( 1f, 1f, 1f, 0f );
+            EndColor = new Color( 1f, 1f, 1f, 0f );
         }
         m_UI[(int)E_UI.RETURN_BUTTON].m_GameObject.SetActive( true );
         m_UI[(int)E_UI.RETURN_BUTTON].SetPos( new Vector3( -4.76f, -2.61f, 0 ) );
-        m_UI[(int)E_UI.RETURN_BUTTON].m_ColorAnim.PlayAnim( NowColor, NowColor, EndClor, MENU_ALL_ALPHA_TIME, false );
+        m_UI[(int)E_UI.RETURN_BUTTON].m_ColorAnim.PlayAnim( NowColor, NowColor, EndColor, MENU_ALL_ALPHA_TIME, false );
     }
 
     public void SetReturnButtonActive( bool bActive )
