@@ -637,7 +637,7 @@ public class MenuBehaviour : MonoBehaviour {
             0,              // USER_NAME
         };
 
-        int[] FONT_SORTING_ORDER =
+        int[] FONT_TEXT_MAX =
         {
             12,             // USER_NAME
         };
@@ -653,7 +653,7 @@ public class MenuBehaviour : MonoBehaviour {
         m_Font = new libFontDraw[(int)E_FONT.MAX];
         for ( int i = 0; i < m_Font.Length; i++ )
         {
-            m_Font[i] = new libFontDraw( "font" + i, FONT_SORTING_ORDER[i],
+            m_Font[i] = new libFontDraw( "font" + i, FONT_TEXT_MAX[i],
                 LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), gameObject, true );
 
             // 描画設定の初期化
@@ -669,7 +669,7 @@ public class MenuBehaviour : MonoBehaviour {
         }
         FONT_FRONT_ORDER = null;
         FONT_ORDER_IN_LAYER = null;
-        FONT_SORTING_ORDER = null;
+        FONT_TEXT_MAX = null;
         FONT_ALIGN = null;
         FONT_VALIGN = null;
 
@@ -756,7 +756,7 @@ public class MenuBehaviour : MonoBehaviour {
             LibFontDic.E_FONT_DIC_CTG.CMN_NO_04,            // お金
         };
 
-        int[] NUM_FONT_SORTING_ORDER =
+        int[] NUM_FONT_TEXT_MAX =
         {
              20,        
         };
@@ -774,7 +774,7 @@ public class MenuBehaviour : MonoBehaviour {
         m_NumFont = new libFontDraw[(int)E_NUM_FONT.MAX];
         for ( int i = 0; i < (int)E_NUM_FONT.MAX; i++ )
         {
-            m_NumFont[i] = new libFontDraw( "num_" + i, NUM_FONT_SORTING_ORDER[i], LibFontDic.GetFontDic( NUM_FONT_DIC_CTG[i] ), gameObject, false );
+            m_NumFont[i] = new libFontDraw( "num_" + i, NUM_FONT_TEXT_MAX[i], LibFontDic.GetFontDic( NUM_FONT_DIC_CTG[i] ), gameObject, false );
 
             m_NumFont[i].SetSortingLayerName( NUM_FONT_FRONT_ORDER[i] );
             m_NumFont[i].SetSortingOrder( NUM_FONT_ORDER_IN_LAYER[i] );
@@ -788,7 +788,7 @@ public class MenuBehaviour : MonoBehaviour {
         m_NumFont[(int)E_NUM_FONT.MONEY].VALIGN = libFontDraw.E_VALIGN.MIDDLE;
 
         NUM_FONT_DIC_CTG = null;
-		NUM_FONT_SORTING_ORDER = null;
+		NUM_FONT_TEXT_MAX = null;
 		NUM_FONT_FRONT_ORDER = null;
 		NUM_FONT_ORDER_IN_LAYER = null;
 

@@ -47,7 +47,7 @@ public sealed class NameInput
 		m_GameObject.transform.parent = MenuBehaviour.I.gameObject.transform;
 		m_GameObject.SetActive( false );
 		
-		MenuBehaviour.E_SPRITE[] uiUnitNo =
+		MenuBehaviour.E_SPRITE[] uiSprite =
 		{
 			MenuBehaviour.E_SPRITE.NAME_INPUT_WINDOW,		//名前を入力してくださいウィンドウ
 			MenuBehaviour.E_SPRITE.NAME_INPUT_FIELD,		//入力フィールド
@@ -68,7 +68,7 @@ public sealed class NameInput
 		m_UI = new LibSprite[ (int)E_UI.MAX ];
 		for( int m = 0; m < (int)E_UI.MAX; m++ )
 		{
-			m_UI[ m ] = new LibSprite ( MenuBehaviour.I.GetSprite( uiUnitNo[ m ] ), m_GameObject, "ui" + m );
+			m_UI[ m ] = new LibSprite ( MenuBehaviour.I.GetSprite( uiSprite[ m ] ), m_GameObject, "ui" + m );
 			m_UI[ m ].m_GameObject.SetActive( false );
 			m_UI[ m ].SetSortingLayerName( sortingLayer[ m ] );
 			m_UI[ m ].SetSortingOrder( sortingLayerNo[ m ] );
@@ -86,7 +86,7 @@ public sealed class NameInput
 		{
 			20,
 		};
-		int[] fontSize =
+		int[] fontTextMax =
 		{
 			12,
 		};
@@ -101,7 +101,7 @@ public sealed class NameInput
 		m_Font = new libFontDraw[ (int)E_FONT.MAX ];
 		for( int i = 0; i < m_Font.Length; i++ )
 		{
-			m_Font[ i ] = new libFontDraw( "font" + i, fontSize[ i ], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_UI[ 0 ].m_GameObject, true );
+			m_Font[ i ] = new libFontDraw( "font" + i, fontTextMax[ i ], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_UI[ 0 ].m_GameObject, true );
 			m_Font[ i ].SetSortingLayerName( fontSortingLayer[ i ] );
 			m_Font[ i ].SetSortingOrder( fontSortingLayerNo[ i ] );
 			m_Font[ i ].ALIGN = fontAlign[ i ];

@@ -296,7 +296,7 @@ public sealed class OthersMenu {
 										};
 		
 		// プライオリティ
-		int[]	cPriTable = {	20,
+		int[]	cTextMaxTable = {	20,
 								20,
 								20,
 								20
@@ -323,7 +323,7 @@ public sealed class OthersMenu {
 
 		for (int i = 0; i < m_Font.Length; i++){
 			
-			m_Font[i] = new libFontDraw("font" + i, cPriTable[i],
+			m_Font[i] = new libFontDraw("font" + i, cTextMaxTable[i],
 			                            UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0),
 			                            m_UI[(int)E_UI.BUTTON_BASE_00 + i].m_GameObject, true);
 			
@@ -901,7 +901,7 @@ public sealed class OthersMenu {
 			Color	cFromColor1 = new Color(1,1,1,1);
 			Color	cFromColor0 = new Color(1,1,1,0);
 
-			E_UI[] FadeOutFontTable = {	E_UI.BUTTON_BASE_00,
+			E_UI[] FadeOutUITable = {	E_UI.BUTTON_BASE_00,
 				E_UI.BUTTON_BASE_01,
 				E_UI.BUTTON_BASE_02,
 				E_UI.BUTTON_BASE_03,
@@ -910,8 +910,8 @@ public sealed class OthersMenu {
 			};
 			
 			// UIのフェードアウト
-			for(int i = 0; i < FadeOutFontTable.Length;i++){
-				m_UI[(int)FadeOutFontTable[i]].m_ColorAnim.PlayAnim(cFromColor1,cFromColor1,cFromColor0,iAlpahFrame,false);						
+			for(int i = 0; i < FadeOutUITable.Length;i++){
+				m_UI[(int)FadeOutUITable[i]].m_ColorAnim.PlayAnim(cFromColor1,cFromColor1,cFromColor0,iAlpahFrame,false);						
 			}
 
 			// フォントのフェードアウト
@@ -950,7 +950,7 @@ public sealed class OthersMenu {
 
 		case E_STATE.OTHER_MENU_2_CREDIT_01:
 			{
-				E_UI[] UIScaleTable = {		E_UI.CREDIT_BG_LEFT,
+				E_UI[] CreditUITable = {		E_UI.CREDIT_BG_LEFT,
 											E_UI.CREDIT_BG_RIGHT,
 											E_UI.CREDIT_00,
 											E_UI.CREDIT_01,
@@ -964,28 +964,28 @@ public sealed class OthersMenu {
 											Vector3.zero
 				};
 
-				for(int i = 0; i < UIScaleTable.Length;i++){
+				for(int i = 0; i < CreditUITable.Length;i++){
 				
-					m_UI[(int)UIScaleTable[i]].SetPos(UIPosTable[i]);
+					m_UI[(int)CreditUITable[i]].SetPos(UIPosTable[i]);
 
-					if(UIScaleTable[i] == E_UI.CREDIT_BG_RIGHT){
+					if(CreditUITable[i] == E_UI.CREDIT_BG_RIGHT){
 					
 					// 左右反転表示状態にする
-					m_UI[(int)UIScaleTable[i]].SetRot(new Vector3(0,180,0));
+					m_UI[(int)CreditUITable[i]].SetRot(new Vector3(0,180,0));
 					}
 					else{
-						if(UIScaleTable[i] == E_UI.CREDIT_00 && m_bCredit == false){
+						if(CreditUITable[i] == E_UI.CREDIT_00 && m_bCredit == false){
 							continue;
 						}
-						else if(UIScaleTable[i] == E_UI.CREDIT_01 && m_bCredit == true){
+						else if(CreditUITable[i] == E_UI.CREDIT_01 && m_bCredit == true){
 							continue;								
 						}
-						else if(UIScaleTable[i] == E_UI.TONE_DOWN){
-							m_UI[(int)UIScaleTable[i]].SetColor(new Color(0,0,0,0.5f));
+						else if(CreditUITable[i] == E_UI.TONE_DOWN){
+							m_UI[(int)CreditUITable[i]].SetColor(new Color(0,0,0,0.5f));
 						}
 					}
 					
-					m_UI[(int)UIScaleTable[i]].m_GameObject.SetActive(true);
+					m_UI[(int)CreditUITable[i]].m_GameObject.SetActive(true);
 				}
 
 				FadeBehaviour.I.SetFade(new Color(0,0,0,1),new Color(0,0,0,0),UnitInfo.FADE_TIME);
@@ -1009,16 +1009,16 @@ public sealed class OthersMenu {
 			break;
 		case E_STATE.CREDDIT_2_OTHER_MENU_01:
 		{
-			E_UI[] UIScaleTable = {		E_UI.CREDIT_BG_LEFT,
+			E_UI[] CreditUITable = {		E_UI.CREDIT_BG_LEFT,
 											E_UI.CREDIT_BG_RIGHT,
 											E_UI.CREDIT_00,
 											E_UI.CREDIT_01,
 											E_UI.TONE_DOWN
 				};
 
-			for(int i = 0; i < UIScaleTable.Length;i++){
+			for(int i = 0; i < CreditUITable.Length;i++){
 				
-				m_UI[(int)UIScaleTable[i]].m_GameObject.SetActive(false);
+				m_UI[(int)CreditUITable[i]].m_GameObject.SetActive(false);
 			}
 
 			FadeBehaviour.I.SetFade(new Color(0,0,0,1),new Color(0,0,0,0),UnitInfo.FADE_TIME);
