@@ -875,11 +875,11 @@ public sealed class OthersMenu {
 		case E_STATE.OTHER_MENU_2_HELP_00:	// ヘルプの項目へ;
 		case E_STATE.HELP_2_OTHER_MENU_00:	// ヘルプの項目から退場
 
-			int iAlpahFrame = 0;
+			int iAlphaFrame = 0;
 
 			// トップ画面へ戻る
 			if (m_State == E_STATE.OTHER_MENU_2_TOP) {
-				iAlpahFrame = MenuBehaviour.MENU_ALL_ALPHA_TIME;
+				iAlphaFrame = MenuBehaviour.MENU_ALL_ALPHA_TIME;
 
 				// タイトルを消す
 				MenuBehaviour.I.SetTitleAlpha(false);
@@ -887,9 +887,9 @@ public sealed class OthersMenu {
 				// 戻りボタンを消す
 				MenuBehaviour.I.SetReturnButtonAlpha(false);
 
-				iAlpahFrame = MenuBehaviour.MENU_ALL_ALPHA_TIME;
+				iAlphaFrame = MenuBehaviour.MENU_ALL_ALPHA_TIME;
 			} else {
-				iAlpahFrame = MenuBehaviour.MENU_ALL_MOVE_TIME;
+				iAlphaFrame = MenuBehaviour.MENU_ALL_MOVE_TIME;
 			}
 
 			// 移動カウントを初期化
@@ -911,12 +911,12 @@ public sealed class OthersMenu {
 			
 			// UIのフェードアウト
 			for(int i = 0; i < FadeOutUITable.Length;i++){
-				m_UI[(int)FadeOutUITable[i]].m_ColorAnim.PlayAnim(cFromColor1,cFromColor1,cFromColor0,iAlpahFrame,false);						
+				m_UI[(int)FadeOutUITable[i]].m_ColorAnim.PlayAnim(cFromColor1,cFromColor1,cFromColor0,iAlphaFrame,false);						
 			}
 
 			// フォントのフェードアウト
 			for(int i = 0; i < m_Font.Length;i++){
-				m_Font[i].PlayColorAnim(cFromColor1,cFromColor1,cFromColor0,iAlpahFrame,false);
+				m_Font[i].PlayColorAnim(cFromColor1,cFromColor1,cFromColor0,iAlphaFrame,false);
 			}
 
 			
