@@ -283,7 +283,7 @@ public class MenuCommon
 			}
 			if( libRare != null )
 			{
-				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_RARE_1 + (int)(param.Rarity - 1) );
+				sprite = MenuBehaviour.I.GetSprite( MenuBehaviour.E_SPRITE.CARD_RARE_1 + (param.Rarity - 1) );
 				libRare.SetSprite( sprite );
 				libRare.SetPos( new Vector3( toneNumPos.x + 0.17f, toneNumPos.y + 0.48f, basePos.z ) );
 			}

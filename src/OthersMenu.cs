@@ -248,7 +248,7 @@ public sealed class OthersMenu {
 		// スプライトを生成する
 		m_UI = new LibSprite[(int)E_UI.MAX];
 		for (int i = 0; i < m_UI.Length; i++) {
-			if ((int)i == (int)E_UI.TONE_DOWN) {
+			if (i == (int)E_UI.TONE_DOWN) {
 				Rect	rect = new Rect(0, 0, FadeBehaviour.FADE_CHIP_BASE_SIZE.x,
 				FadeBehaviour.FADE_CHIP_BASE_SIZE.y );
 				
@@ -832,9 +832,9 @@ public sealed class OthersMenu {
 				// ヘルプページ最大を0に
 				m_HelpPageMax = 0;
 
-				float	fDivNum =  (float)((int)CmnMsgManager.E_HELP_CTG.MAX) / (float)(IN_PAGE_BUTTON_MAX);
+				float	fDivNum =  (float)CmnMsgManager.E_HELP_CTG.MAX / (float)(IN_PAGE_BUTTON_MAX);
 				
-				m_HelpPageMax = (int)CmnMsgManager.E_HELP_CTG.MAX / (int)IN_PAGE_BUTTON_MAX;
+				m_HelpPageMax = (int)CmnMsgManager.E_HELP_CTG.MAX / IN_PAGE_BUTTON_MAX;
 
 				if(fDivNum > m_HelpPageMax)
 				{
