@@ -685,9 +685,9 @@ public class MenuBehaviour : MonoBehaviour {
             "card_tdown_",          // トーンダウン
             "card_str_",            // 編成中、使用コスト、
         };
-        m_Card = new LibSprite[9, CARD_MAX];
+        m_Card = new LibSprite[(int)E_CARD_CTG.MAX, CARD_MAX];
         Sprite SPRITE_NUll = null;
-        for ( int j = 0; j < 9; j++ )
+        for ( int j = 0; j < (int)E_CARD_CTG.MAX; j++ )
         {
             for ( int i = 0; i < CARD_MAX; i++ )
             {

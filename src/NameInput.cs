@@ -72,9 +72,9 @@ public sealed class NameInput
 			m_UI[ m ].m_GameObject.SetActive( false );
 			m_UI[ m ].SetSortingLayerName( sortingLayer[ m ] );
 			m_UI[ m ].SetSortingOrder( sortingLayerNo[ m ] );
-			if( m != 0 )
+			if( m != (int)E_UI.NAME_INPUT_WINDOW )
 			{
-				m_UI[ m ].m_GameObject.transform.parent = m_UI[ 0 ].m_GameObject.transform;
+				m_UI[ m ].m_GameObject.transform.parent = m_UI[ (int)E_UI.NAME_INPUT_WINDOW ].m_GameObject.transform;
 			}
 		}
 
@@ -101,7 +101,7 @@ public sealed class NameInput
 		m_Font = new libFontDraw[ (int)E_FONT.MAX ];
 		for( int i = 0; i < m_Font.Length; i++ )
 		{
-			m_Font[ i ] = new libFontDraw( "font" + i, fontTextMax[ i ], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_UI[ 0 ].m_GameObject, true );
+			m_Font[ i ] = new libFontDraw( "font" + i, fontTextMax[ i ], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_UI[ (int)E_UI.NAME_INPUT_WINDOW ].m_GameObject, true );
 			m_Font[ i ].SetSortingLayerName( fontSortingLayer[ i ] );
 			m_Font[ i ].SetSortingOrder( fontSortingLayerNo[ i ] );
 			m_Font[ i ].ALIGN = fontAlign[ i ];
@@ -224,7 +224,7 @@ public sealed class NameInput
 							//空文字ならノータッチ
 							SetMove( E_STATE.NAME_INPUT_MAIN );
 						}
-						m_Font[ 0 ].SetText( m_InputName, new Vector2( 0f, 0.15f ) );
+						m_Font[ (int)E_FONT.INPUT_NAME ].SetText( m_InputName, new Vector2( 0f, 0.15f ) );
 						m_Keyboard = null;
 						if( !m_bInputNameSuccess )
 						{
@@ -331,7 +331,7 @@ public sealed class NameInput
 				m_UI[ (int)window_field_button[ i ] ].SetAlpha( 1 );
 				m_UI[ (int)window_field_button[ i ] ].SetPos( window_field_button_pos[ i ] );
 			}
-			m_Font[ 0 ].SetText( m_InputName, new Vector2( 0f, 0.15f ) );
+			m_Font[ (int)E_FONT.INPUT_NAME ].SetText( m_InputName, new Vector2( 0f, 0.15f ) );
 			if( !m_bInputNameSuccess )
 			{
 				m_UI[ (int)E_UI.COMMON_DECISION_BUTTON ].SetColor( MatchingRanking.TAB_DISABLE_COL );
@@ -370,7 +370,7 @@ public sealed class NameInput
 			{
 				m_UI[ (int)( ui[ i ] ) ].m_ColorAnim.PlayAnim( white, white, clear, MenuBehaviour.MENU_ALL_MOVE_TIME );
 			}
-			m_Font[ 0 ].PlayColorAnim( white, white, clear, MenuBehaviour.MENU_ALL_MOVE_TIME );
+			m_Font[ (int)E_FONT.INPUT_NAME ].PlayColorAnim( white, white, clear, MenuBehaviour.MENU_ALL_MOVE_TIME );
 			break;
 		}
 	}
