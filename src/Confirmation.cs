@@ -1244,16 +1244,16 @@ public class Confirmation {
                             cardIndex += Unit.ROW_MAX * 2;
 
                             // チーム名
-							string MenuName;
+							string teamName;
 							if (GameData.I.IsFlag(GameData.E_FLAG.MATCHING_BATTLE) || GameData.I.IsFlag(GameData.E_FLAG.COST_MATCHING_BATTLE))
 							{
-								MenuName = (string)jsonData["UserName"];
+								teamName = (string)jsonData["UserName"];
 							}
 							else
 							{
-								MenuName = (string)jsonData["PartyName"];
+								teamName = (string)jsonData["PartyName"];
 							}
-                            m_Font[(int)E_FONT.ENEMY_NAME].SetText(MenuName, new Vector2(-2.2f, 2.87f));
+                            m_Font[(int)E_FONT.ENEMY_NAME].SetText(teamName, new Vector2(-2.2f, 2.87f));
                             m_Font[(int)E_FONT.ENEMY_NAME].PlayColorAnim(colorStart, colorStart, colorMax, MenuBehaviour.MENU_ALL_MOVE_TIME, false);
 
                             // リミテッド
