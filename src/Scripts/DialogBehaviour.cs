@@ -774,8 +774,8 @@ public class DialogBehaviour : MonoBehaviour
 			string	errorMsg	= WWWWrapper.I.GetWWWErrorText();
 			if (errorMsg != null)
 			{
-				bool bFull = false;
-				info	= info + "\n" + UnityLib.LibFontDic.CheckString(errorMsg, ref bFull, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0));
+				bool bForbidden = false;
+				info	= info + "\n" + UnityLib.LibFontDic.CheckString(errorMsg, ref bForbidden, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0));
 			}
 			else
 			{
@@ -797,25 +797,25 @@ public class DialogBehaviour : MonoBehaviour
 		string	info	= string.Empty;
 		int	titleMsgId	= 4;
 		int	buttonNum	= 1;
-		ulong	tmpNum	= 0;
+		ulong	affordableNum	= 0;
 		if (type == Gacya.E_GACYA_TYPE.RARE_NORMAL || type == Gacya.E_GACYA_TYPE.RARE_SP)
 		{
 			titleMsgId	= 5;
-			tmpNum	= money / (ulong)GacyaPlay.RARE_GACYA_MONEY;
+			affordableNum	= money / (ulong)GacyaPlay.RARE_GACYA_MONEY;
 			info	= CmnMsgManager.I.GetMsg(18);// 金貨
 		}
 		else if (type == Gacya.E_GACYA_TYPE.NORMAL_2)
 		{
 			titleMsgId	= 154;
-			tmpNum	= money / (ulong)GacyaPlay.NORMAL_2_GACYA_MONEY;
+			affordableNum	= money / (ulong)GacyaPlay.NORMAL_2_GACYA_MONEY;
 			info	= CmnMsgManager.I.GetMsg(155);// PvP用ポイント
 		}
 		else
 		{
-			tmpNum	= money / (ulong)GacyaPlay.NORMAL_1_GACYA_MONEY;
+			affordableNum	= money / (ulong)GacyaPlay.NORMAL_1_GACYA_MONEY;
 			info	= CmnMsgManager.I.GetMsg(17);// ゲームゴールド
 		}
-		gacyaMax	= (int)UnityLib.libMath.Clamp(tmpNum, 0UL, 10UL);
+		gacyaMax	= (int)UnityLib.libMath.Clamp(affordableNum, 0UL, 10UL);
 		if (gacyaMax > 1)
 		{
 			buttonNum	= 2;
@@ -839,15 +839,15 @@ public class DialogBehaviour : MonoBehaviour
 			buttonStr[1]	= CmnMsgManager.I.GetMsg(7 + (gacyaMax - 2));
 		}
 
-		bool	bFull	= false;
-		info	= info + UnityLib.LibFontDic.CheckString(Number.ConvStringULong(money, false, 10, false, Color.white), ref bFull, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0)) + "\n";
+		bool	bForbidden	= false;
+		info	= info + UnityLib.LibFontDic.CheckString(Number.ConvStringULong(money, false, 10, false, Color.white), ref bForbidden, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0)) + "\n";
 		if (gacyaMax <= 0)
 		{	
 			info	+= CmnMsgManager.I.GetMsg(23);
 		}
 		else
 		{
-			info	= info + CmnMsgManager.I.GetMsg(21) + UnityLib.LibFontDic.CheckString(Number.ConvStringULong(tmpNum, false, 2, false, Color.white), ref bFull, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0)) + CmnMsgManager.I.GetMsg(22);
+			info	= info + CmnMsgManager.I.GetMsg(21) + UnityLib.LibFontDic.CheckString(Number.ConvStringULong(affordableNum, false, 2, false, Color.white), ref bForbidden, UnityLib.LibFontDic.GetFontDic(UnityLib.LibFontDic.E_FONT_DIC_CTG.FONT_32_0)) + CmnMsgManager.I.GetMsg(22);
 		}
 
 		StartDialog(CmnMsgManager.I.GetMsg(titleMsgId), info, buttonNum, buttonStr, DialogBehaviour.E_IN_TYPE.SLIDE_IN);
