@@ -321,8 +321,8 @@ public class TitleBehaviour : MonoBehaviour
       m_UI[(int)E_UI.TITLE_LOGO].SetPos(new Vector3(0.0f, 0.34f, 0.0f));
       m_UI[(int)E_UI.TITLE_COPYRIGHT].m_GameObject.SetActive(true);
       m_UI[(int)E_UI.TITLE_COPYRIGHT].SetPos(new Vector3(0.0f, -2.95f, 0.0f));
-      bool bFormat = false;
-      m_Font[(int)E_FONT.VERSION].SetText(LibFontDic.CheckString(GameData.TITLE_VERSION_STR, ref bFormat, LibFontDic.GetFontDic(LibFontDic.E_FONT_DIC_CTG.FONT_32_0)), new Vector2(5.31f,-2.88f));
+      bool bForbidden = false;
+      m_Font[(int)E_FONT.VERSION].SetText(LibFontDic.CheckString(GameData.TITLE_VERSION_STR, ref bForbidden, LibFontDic.GetFontDic(LibFontDic.E_FONT_DIC_CTG.FONT_32_0)), new Vector2(5.31f,-2.88f));
       m_bTouchStart = false;
       m_TouchButtonNo = -1;
       LibBgmPlayer.Play(GameSound.GetBgmName(E_BGM_ID.MENU), LibAudioUtility.BGM_VOLUME_RATE_MAX, true, 0);
