@@ -130,12 +130,12 @@ public class NowLoadingBehaviour : MonoBehaviour
 				string	texName	= "tex_loading_unit_" + string.Format("{0:D2}", i);
 				UnityLib.LibResource.I.SearchAsset<Sprite>(texName, out workSp[i]);
 			}
-			UnityLib.LibSetSpriteAnimData[]	tmpAnimData	=
+			UnityLib.LibSetSpriteAnimData[]	animData	=
 			{
 				new UnityLib.LibSetSpriteAnimData(workSp[0], 30),
 				new UnityLib.LibSetSpriteAnimData(workSp[1], 30),
 			};
-			m_LoadingAnimClip	= new UnityLib.LibSetSpriteAnimClip(tmpAnimData);
+			m_LoadingAnimClip	= new UnityLib.LibSetSpriteAnimClip(animData);
 		}
 
 		{
