@@ -359,7 +359,7 @@ public class DialogBehaviour : MonoBehaviour
 									m_TapButtonNo = 0;
 
 									m_NowContinueDialogNo++;
-									if (m_NowContinueDialogNo >= (int)m_ContinueDialogList.Count)
+									if (m_NowContinueDialogNo >= m_ContinueDialogList.Count)
 									{
 										m_State	= E_STATE.ALPHA_OUT;
 									}
@@ -545,7 +545,7 @@ public class DialogBehaviour : MonoBehaviour
 			m_Font[(int)E_FONT.INFO].SetText(CmnMsgManager.I.GetMsg(m_ContinueDialogList[no].infoId), new Vector2(0, 1.31f));
 
 			// 最後の場合
-			if (no == (int)m_ContinueDialogList.Count - 1)
+			if (no == m_ContinueDialogList.Count - 1)
 			{
 				m_Font[(int)E_FONT.BUTTON_00].SetText(CmnMsgManager.I.GetMsg(16), new Vector2(0, 0.04f));// OK
 			}
