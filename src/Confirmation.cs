@@ -865,8 +865,7 @@ public class Confirmation {
                                     m_bTouchStart = false;
                                     m_UnitLongTouchCount = 0;
                                     m_State = E_STATE.CONFIRMATION_UNIT_INFO;
-                                    int nowUnitId = m_TouchUnitId;
-                                    MenuBehaviour.I.StartUnitInfo(new CallbackUnitInfo(CallbackUnitInfo), nowUnitId, m_TouchUnitSkillLv);
+                                    MenuBehaviour.I.StartUnitInfo(new CallbackUnitInfo(CallbackUnitInfo), m_TouchUnitId, m_TouchUnitSkillLv);
                                     MenuBehaviour.I.SetTutorialArrowActive(false, Vector3.zero, false);
                                 }
                             }
