@@ -1787,7 +1787,7 @@ public class Confirmation {
 
         // レア度制限チェック
         if( m_LimitedBattleParam.Rare != -1 &&
-            m_LimitedBattleParam.Rare >= 1 && m_LimitedBattleParam.Rare <= 6
+            m_LimitedBattleParam.Rare >= 1 && m_LimitedBattleParam.Rare <= Param.UNIT_RARE_MAX
         ) {
             for( int i=0;i<uParam.Length;i++ ) {
                 bool bNg = false;
