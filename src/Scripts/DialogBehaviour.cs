@@ -815,7 +815,7 @@ public class DialogBehaviour : MonoBehaviour
 			affordableNum	= money / (ulong)GacyaPlay.NORMAL_1_GACYA_MONEY;
 			info	= CmnMsgManager.I.GetMsg(17);// ゲームゴールド
 		}
-		gacyaMax	= (int)UnityLib.libMath.Clamp(affordableNum, 0UL, 10UL);
+		gacyaMax	= (int)UnityLib.libMath.Clamp(affordableNum, 0UL, (ulong)Gacya.GACYA_MAX);
 		if (gacyaMax > 1)
 		{
 			buttonNum	= 2;
