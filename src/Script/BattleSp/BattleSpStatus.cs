@@ -1462,10 +1462,10 @@ public class BattleSpStatus
 	/// <summary>
 	/// コンディション固定
 	/// </summary>
-	public void SetConditionFix(E_CONDITION conition)
+	public void SetConditionFix(E_CONDITION condition)
 	{
 		m_bConditionFix = true;
-		m_Condition = conition;
+		m_Condition = condition;
 	}
 
 	/// <summary>
