@@ -28,12 +28,12 @@ public sealed class CmnMsgManager
 		UnityLib.LibResource.I.SearchAsset<TextAsset>("msg_list", out jsonData);
 		Dictionary<string, object> dic = (Dictionary<string, object>)MiniJSON.Json.Deserialize( jsonData.text );
 		
-		List<object> param_setting_chara = (List<object>)dic["list"];
-		m_MsgParam = new MsgParam[param_setting_chara.Count];
+		List<object> msgList = (List<object>)dic["list"];
+		m_MsgParam = new MsgParam[msgList.Count];
 
-		for( int i = 0;i < param_setting_chara.Count;i++ )
+		for( int i = 0;i < msgList.Count;i++ )
 		{
-			Dictionary<string, object> set = (Dictionary<string, object>)param_setting_chara[i];
+			Dictionary<string, object> set = (Dictionary<string, object>)msgList[i];
 
 			MsgParam param = new MsgParam( set );
 
