@@ -622,7 +622,7 @@ public class BattleSpStatus
 			total += m_DefBreakList[i].val;
 		}
 
-		total = (int)UnityLib.libMath.Clamp(total, 0, 100);
+		total = UnityLib.libMath.Clamp(total, 0, 100);
 
 		return total;
 	}
