@@ -284,7 +284,7 @@ public class BattleSpStatus
 							  m_DelayBuffDebuffList[i].parts, 
 							  m_DelayBuffDebuffList[i].bRate, 
 							  m_DelayBuffDebuffList[i].val, 
-							  -1, 
+							  EVER_TURN, 
 							  m_DelayBuffDebuffList[i].opt);
 
 				m_DelayBuffDebuffList.Remove(m_DelayBuffDebuffList[i]);
@@ -1330,7 +1330,7 @@ public class BattleSpStatus
 	/// <summary>
 	/// 残りターン
 	/// </summary>
-	private int m_AttackFrequencyRemain = -1;
+	private int m_AttackFrequencyRemain = EVER_TURN;
 
 	public void SetAttackFrequency(int frequency, int remain)
 	{
@@ -1382,7 +1382,7 @@ public class BattleSpStatus
 	/// <summary>
 	/// 残りターン
 	/// </summary>
-	private int m_AttackCountRemain = -1;
+	private int m_AttackCountRemain = EVER_TURN;
 	
 	/// <summary>
 	/// 攻撃回数設定
