@@ -174,7 +174,7 @@ public class BattlePartyMng
 	/// </summary>
 	public bool PartyActionCalc( ref bool bShortAhead )
 	{
-		bool isAllAttackNG = false;
+		bool isAttackPossible = false;
 
 		for ( int i = 0 ; i < m_Party.Length ; i++ )
 		{
@@ -183,24 +183,24 @@ public class BattlePartyMng
 			bool isFrontNotExist = false;
 			if ( i == 0 )
 			{
-				int playerBackNum = m_Party[1].GetColumnUnitNum( 0 );
-				m_bFrontNotExist[0] = ( playerBackNum <= 0 );
+				int enemyForemostNum = m_Party[1].GetColumnUnitNum( 0 );
+				m_bFrontNotExist[0] = ( enemyForemostNum <= 0 );
 				isFrontNotExist = m_bFrontNotExist[0];
 			}
 			else
 			{
-				int enemyBackNum = m_Party[0].GetColumnUnitNum( 0 );
-				m_bFrontNotExist[1] = ( enemyBackNum <= 0 );
+				int playerForemostNum = m_Party[0].GetColumnUnitNum( 0 );
+				m_bFrontNotExist[1] = ( playerForemostNum <= 0 );
 				isFrontNotExist = m_bFrontNotExist[1];
 			}
 
 			if ( m_Party[i].IsAttackPossible( ref bShortAhead, isFrontNotExist ) )
 			{
-				isAllAttackNG = true;
+				isAttackPossible = true;
 			}
 		}
 
-		if ( isAllAttackNG )
+		if ( isAttackPossible )
 		{
 			if ( bShortAhead == true )
 			{
@@ -230,7 +230,7 @@ public class BattlePartyMng
 			}
 		}
 
-		return isAllAttackNG;
+		return isAttackPossible;
 	}
 
 	/// <summary>
@@ -629,9 +629,9 @@ public class BattlePartyMng
 		// 攻撃対象決定
 		if( attackTgt != -1 )
 		{
-			int trgCount = actParty.m_SpStatus[no].GetAttackCount();
+			int attackCount = actParty.m_SpStatus[no].GetAttackCount();
 			float actAttackRate = 1.0f;
-			if( trgCount > 1 )
+			if( attackCount > 1 )
 			{
 				actAttackRate = actParty.m_SpStatus[no].GetAttackCountRate();
 			}
@@ -644,7 +644,7 @@ public class BattlePartyMng
 
 			int damage = 0;
 			bool isDead = false;
-			for( int i = 0; i < trgCount; ++i )
+			for( int i = 0; i < attackCount; ++i )
 			{
 				if( i > 0 )
 				{
@@ -685,7 +685,7 @@ public class BattlePartyMng
 					distRate = actParty.m_SpStatus[no].GetDistanceSendDamageRate( dist );
 					rate = pierceRate * actAttackRate * distRate;
 
-					for( int i = 0; i < trgCount; ++i )
+					for( int i = 0; i < attackCount; ++i )
 					{
 						if( i > 0 )
 						{
