@@ -1072,14 +1072,14 @@ public class BattleBehaviour : MonoBehaviour {
             }
             break;
         case E_STATE.ACTION_MOVE:
-            bool bAllDead = true;
+            bool bAllGoAheadEnd = true;
             for( int line = 0 ; line < BattlePartyMng.I.m_Party.Length ; ++line ) {
                 if( BattlePartyMng.I.m_Party[line].IsAllMoveEnd() == false ) {
-                    bAllDead = false;
+                    bAllGoAheadEnd = false;
                     break;
                 }
             }
-            if( bAllDead ) {
+            if( bAllGoAheadEnd ) {
                 m_Turn++;
                 BattleCommonUIUpdate();
                 // ターンエンド時の処理
