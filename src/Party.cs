@@ -693,10 +693,10 @@ public class Party
 			Party party = parties[tgt[0]];
 			party.SkillEffect( tgt[1], skill, m_Unit[no].m_SkillLv, no );
 			PlayEffect( party.m_StatusEff[tgt[1]], bDown ? BattleBehaviour.E_ANIM_CLIP.DOWN_EFFECT : BattleBehaviour.E_ANIM_CLIP.UP_EFFECT );
-			int str = GetStringEffectNo( skill );
-			if( str >= 0 )
+			int stringEffectNo = GetStringEffectNo( skill );
+			if( stringEffectNo >= 0 )
 			{
-				party.m_Unit[tgt[1]].SetStringEffect( BattleBehaviour.E_BATTLE_SPRITE.UI_EFF_LIFE_UP + str + ( bDown ? 4 : 0 ), 60, 60 );
+				party.m_Unit[tgt[1]].SetStringEffect( BattleBehaviour.E_BATTLE_SPRITE.UI_EFF_LIFE_UP + stringEffectNo + ( bDown ? 4 : 0 ), 60, 60 );
 			}
 		}
 	}
