@@ -711,8 +711,8 @@ public class BattleBehaviour : MonoBehaviour {
         m_SkillInfoCnt   = new int[2];
         m_SkillInfoState = new int[2];
         for( int ctg = 0 ; ctg < m_SkillInfoCnt.Length ; ++ctg ){
-            m_SkillInfoCnt[(int)ctg] = 0;
-            m_SkillInfoState[(int)ctg] = -1;
+            m_SkillInfoCnt[ctg] = 0;
+            m_SkillInfoState[ctg] = -1;
         }
         BattleReady();
 
@@ -1182,7 +1182,7 @@ public class BattleBehaviour : MonoBehaviour {
                     m_State = E_STATE.TUTORIAL_FIRST_BATTLE_00_RESULT_DIALOG;
                 }
             }else{
-                alpha = libMath.VelocityFloat( 0, 1, (int)m_Interval, 10 );
+                alpha = libMath.VelocityFloat( 0, 1, m_Interval, 10 );
             }
             E_UI[] resultUI = new E_UI[] { E_UI.RESULT_WINDOW, E_UI.RESULT_CLOSE_BUTTON, E_UI.TONE_DOWN }; 
             for( int i = 0 ; i < resultUI.Length ; ++i ) {
