@@ -795,8 +795,7 @@ public class BattleBehaviour : MonoBehaviour {
         suspendInfos.Add( "bgmNo", m_PlayBgmNo );
         suspendInfos.Add( "mapNo", m_UseBattleMapNo );
         BattlePartyMng.I.CalcBattleSuspendPartyInfo( ref suspendInfos );
-        string battleInfos = MiniJSON.Json.Serialize(suspendInfos);
-        GameData.I.m_SuspendBattleInfo = battleInfos;
+        GameData.I.m_SuspendBattleInfo = MiniJSON.Json.Serialize(suspendInfos);
     }
     
     /// <summary>パーティセットアップ</summary>
