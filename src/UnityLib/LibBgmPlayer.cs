@@ -158,10 +158,10 @@ namespace UnityLib
 		/// イントロつきBGM再生
 		/// </summary>
 		/// <param name="introName">イントロ名</param>
-		/// <param name="loooName">ループ名</param>
+		/// <param name="loopName">ループ名</param>
 		/// <param name="baseVolume">ボリューム</param>
 		/// <param name="bLoop">ループするか</param>
-		public void PlayIntroCore(string introName, string loooName, float baseVolume, bool bLoop)
+		public void PlayIntroCore(string introName, string loopName, float baseVolume, bool bLoop)
 		{
 			//BGMオフチェック
 			if(m_bBgmOff == true) {
@@ -180,10 +180,10 @@ namespace UnityLib
             }
 
             AudioClip loopClip;
-            LibResource.I.SearchAsset(loooName, out loopClip);
+            LibResource.I.SearchAsset(loopName, out loopClip);
             if (loopClip == null)
             {
-                LibDebugLog.Log("LibBgmPlayer.PlayCore : " + loooName + " not found");
+                LibDebugLog.Log("LibBgmPlayer.PlayCore : " + loopName + " not found");
                 return;
             }
 
@@ -206,7 +206,7 @@ namespace UnityLib
 					m_Audios[(int)i].Init();
 					m_Audios[(int)i].PlaySource.panLevel = 0.0f;
 					m_Audios[(int)i].PlaySource.clip = loopClip;
-					m_Audios[(int)i].m_Name = loooName;
+					m_Audios[(int)i].m_Name = loopName;
 					m_Audios[(int)i].PlaySource.volume = baseVolume;
 					m_Audios[(int)i].PlaySource.loop = bLoop;
 					//1チャンネレの長さが終わってすぐ再生

@@ -433,18 +433,18 @@ public string m_SuspendBattleInfo;
 	
 	public Dictionary<string, object> CreatePartyJsonData(int partyNo) {
 		Dictionary<string, object> writer = new Dictionary<string, object>();
-		List<object> dummyList = new List<object>();
+		List<object> unitList = new List<object>();
 	
 		int col = 0;
 		for(int ro = 0; ro < Unit.ROW_MAX; ro++) {
 			for(int form = 0; form < 2; form++) {
 				if(m_SaveParty[partyNo].unitId[ro, form] != -1) {
-					Dictionary<string, object> dummyObjects = new Dictionary<string, object>();
-					dummyObjects.Add("id", m_SaveParty[partyNo].unitId[ro, form]);
-					dummyObjects.Add("row", ro);
-					dummyObjects.Add("form", form);
-					dummyObjects.Add("skillLv", m_UnitSkillLv[m_SaveParty[partyNo].unitId[ro, form]]);
-					dummyList.Add(dummyObjects);
+					Dictionary<string, object> unitData = new Dictionary<string, object>();
+					unitData.Add("id", m_SaveParty[partyNo].unitId[ro, form]);
+					unitData.Add("row", ro);
+					unitData.Add("form", form);
+					unitData.Add("skillLv", m_UnitSkillLv[m_SaveParty[partyNo].unitId[ro, form]]);
+					unitList.Add(unitData);
 
 					col++;
 				}
@@ -454,7 +454,7 @@ public string m_SuspendBattleInfo;
 			LibDebugLog.Log("PartyNo : " + partyNo + "  CreatePartyJsonData Failed!!");
 		}
 
-		writer.Add("list", dummyList);
+		writer.Add("list", unitList);
 	
 		writer.Add("UserName", m_UserName);
 		writer.Add("PartyName", m_PartyName[partyNo]);

@@ -270,8 +270,8 @@ namespace UnityLib
             System.Type objType = obj.GetType();
 
             //データに登録
-            LibResourceData data2 = new LibResourceData(objType, obj,assetBundleName, true);
-            m_Dic.Add(obj.name, data2);
+            LibResourceData data = new LibResourceData(objType, obj,assetBundleName, true);
+            m_Dic.Add(obj.name, data);
 
             return true;
         }

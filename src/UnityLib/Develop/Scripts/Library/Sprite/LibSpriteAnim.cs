@@ -13,9 +13,9 @@ namespace UnityLib
         public Sprite m_Sprite;
         public int m_Count;
 
-        public LibSetSpriteAnimData(Sprite sprie, int count)
+        public LibSetSpriteAnimData(Sprite sprite, int count)
         {
-            m_Sprite = sprie;
+            m_Sprite = sprite;
             m_Count = count;
         }
     }
