@@ -482,8 +482,7 @@ public string m_SuspendBattleInfo;
 
 	public void SetupMatchingJson(string text) {
 		byte[] bytes = System.Convert.FromBase64String(text);
-		string convertString = System.Text.Encoding.UTF8.GetString(bytes);
-		m_MatchingJson = convertString;
+		m_MatchingJson = System.Text.Encoding.UTF8.GetString(bytes);
 		LibDebugLog.Log(m_MatchingJson);
 	}
 

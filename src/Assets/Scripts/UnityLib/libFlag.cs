@@ -9,7 +9,7 @@ namespace UnityLib
 public class libFlag
 {
 	//ビットの取得
-	public static bool TstFlag( int flag, int bit ) {int _F = flag & bit; return(_F != 0);}
+	public static bool TstFlag( int flag, int bit ) {return((flag & bit) != 0);}
 
 	//ビットのセット
 	public static void OrFlag( ref int flag, int bit ) {flag |= bit;}
