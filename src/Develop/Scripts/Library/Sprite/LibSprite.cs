@@ -323,8 +323,8 @@ namespace UnityLib
                 Vector3 pos = m_GameObject.transform.position;
                 Vector3 scale = m_GameObject.transform.localScale;
 
-                float xSize = ((float)m_SpriteRenderer.sprite.textureRect.width) * scale.x / GameManager.BASE_SPRITE_PIXEL_TO_UNITS;
-                float ySize = ((float)m_SpriteRenderer.sprite.textureRect.height) * scale.y / GameManager.BASE_SPRITE_PIXEL_TO_UNITS;
+                float xSize = m_SpriteRenderer.sprite.textureRect.width * scale.x / GameManager.BASE_SPRITE_PIXEL_TO_UNITS;
+                float ySize = m_SpriteRenderer.sprite.textureRect.height * scale.y / GameManager.BASE_SPRITE_PIXEL_TO_UNITS;
 
                 //現在の位置・大きさで矩形を生成
                 Rect targetRect = new Rect(pos.x - (xSize * 0.5f), pos.y + (ySize * 0.5f), xSize, -ySize);
