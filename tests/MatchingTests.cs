@@ -304,7 +304,7 @@ public class MatchingTests
 		bare.Stop();
 	}
 
-	// Done when: A and B save a party; A finds B, fights and wins; the win goes to server-a and the battle select shows
+	// A and B save a party; A finds B, fights and wins; the win goes to server-a and the battle select shows
 	[Fact]
 	public void ABattleWonAgainstAnotherPlayerIsReported()
 	{
