@@ -204,7 +204,7 @@ public class FormationTests
 			Assert.Contains("text \"20\" (-1.47, 0.65)", h.Screen());
 
 			// a party of PARTY_UNIT_MAX (8) units
-			for (int i = 0; i < 8; i++) GameData.I.SetPartyUnitId(0, i, i);
+			for (int i = 0; i < global::Party.PARTY_UNIT_MAX; i++) GameData.I.SetPartyUnitId(0, i, i);
 			h.Run("tap tex_common_list_page_r", "wait 30", "tap tex_common_list_page_l", "wait 30");
 			Assert.Equal(2, Count(h.Screen(), "sprite tex_common_card_blank_2 "));
 		}
