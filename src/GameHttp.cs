@@ -113,7 +113,7 @@ public class WWWWrapper : MonoBehaviour
 	//=======================================================
 	public static WWWWrapper I{get{return s_instance;}}
 	public bool IsConnecting{get{return m_bNowConnecting;}}
-	public bool IsWWWScucess{get{return m_bWWWSuccess;}}
+	public bool IsWWWSuccess{get{return m_bWWWSuccess;}}
 	public bool IsWWWError{get{return m_bWWWError;}}
 	public bool IsWWWTimeout{get{return m_bWWWTimeout;}}
 

@@ -520,7 +520,7 @@ public sealed class MatchingRanking
 				if( WWWWrapper.I.IsConnecting == false )
 				{
 					//	通信終わった
-					if( WWWWrapper.I.IsWWWScucess == true )
+					if( WWWWrapper.I.IsWWWSuccess == true )
 					{
 						//	通信成功
 						if( m_State == E_STATE.MY_RANK_CONNECT_WAIT )

@@ -1061,7 +1061,7 @@ public class SetFormation
 					if( !WWWWrapper.I.IsConnecting )
 					{
 						//コネクション成功
-						if( WWWWrapper.I.IsWWWScucess )
+						if( WWWWrapper.I.IsWWWSuccess )
 						{
 							//デフォルトで次へ
 							bool bNextLoad				= true;

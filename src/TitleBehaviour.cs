@@ -132,7 +132,7 @@ public class TitleBehaviour : MonoBehaviour
       {
         10,
       };
-      int[] fontSize = new int[(int)E_FONT.MAX]
+      int[] fontTextMax = new int[(int)E_FONT.MAX]
       {
         15,
       };
@@ -147,7 +147,7 @@ public class TitleBehaviour : MonoBehaviour
       m_Font = new libFontDraw[(int)E_FONT.MAX];
       for (int i = 0; i < m_Font.Length; i++)
       {
-        m_Font[i] = new libFontDraw("font" + i, fontSize[i], LibFontDic.GetFontDic(LibFontDic.E_FONT_DIC_CTG.FONT_32_0), gameObject, true);
+        m_Font[i] = new libFontDraw("font" + i, fontTextMax[i], LibFontDic.GetFontDic(LibFontDic.E_FONT_DIC_CTG.FONT_32_0), gameObject, true);
         m_Font[i].SetSortingLayerName(fontRenLayer[i]);
         m_Font[i].SetSortingOrder(fontRenOrder[i]);
         m_Font[i].ALIGN = fontAlign[i];

@@ -1244,7 +1244,7 @@ public class BattleBehaviour : MonoBehaviour {
                 break;
             case E_MATCHING_RESULT_STATE.WAIT:
                 if( !WWWWrapper.I.IsConnecting ){
-                    if( WWWWrapper.I.IsWWWScucess ){
+                    if( WWWWrapper.I.IsWWWSuccess ){
                         // 通信成功
                         if( GameData.I.GetVal( GameData.E_VAL.MATCHING_WIN_SEND_RSV_COUNT ) > 0 ) {
                             int resultCnt = GameData.I.GetVal( GameData.E_VAL.MATCHING_WIN_SEND_RSV_COUNT );

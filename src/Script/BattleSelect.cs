@@ -470,7 +470,7 @@ public class BattleSelect
 			10,
 			10,
 		};
-		int[] s_fontSizeDot_Table = {
+		int[] s_fontTextMax_Table = {
 			12,
 			16,
 			16,
@@ -491,7 +491,7 @@ public class BattleSelect
 		for( int i = 0; i < m_Font.Length; i++ )
 		{
 			// 文字.
-			m_Font[i] = new libFontDraw( "font"+i, s_fontSizeDot_Table[i], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_GameObject, true );
+			m_Font[i] = new libFontDraw( "font"+i, s_fontTextMax_Table[i], LibFontDic.GetFontDic( LibFontDic.E_FONT_DIC_CTG.FONT_32_0 ), m_GameObject, true );
 			m_Font[i].SetSortingLayerName(s_Layer_Table[i]);
 			m_Font[i].SetSortingOrder(s_order_Table[i]);
 			m_Font[i].ALIGN = f_align[i];
@@ -517,7 +517,7 @@ public class BattleSelect
 			LibFontDic.E_FONT_DIC_CTG.CMN_NO_05
 		};
 
-		int[] fontX_Table = {
+		int[] numFontTextMax_Table = {
 			2,
 			2,
 			2,
@@ -562,7 +562,7 @@ public class BattleSelect
 		for (int i = 0; i < (int)E_NUM_FONT.MAX; i++)
 		{
 			// 文字.
-			m_NumFont[i] = new libFontDraw( "num_"+i, fontX_Table[i], LibFontDic.GetFontDic( FontCtg_Table[i] ), m_GameObject, false );
+			m_NumFont[i] = new libFontDraw( "num_"+i, numFontTextMax_Table[i], LibFontDic.GetFontDic( FontCtg_Table[i] ), m_GameObject, false );
 			m_NumFont[i].SetSortingLayerName(layer_Table[i]);
 			m_NumFont[i].SetSortingOrder(order_Ctg[i]);
 			m_NumFont[i].SetMergin( LibFontDic.DEF_MERGIN[(int)FontCtg_Table[i]] );
@@ -974,7 +974,7 @@ public class BattleSelect
 						if (WWWWrapper.I.IsConnecting == false)
 						{
 							NowLoadingBehaviour.I.Off();
-							if (WWWWrapper.I.IsWWWScucess)
+							if (WWWWrapper.I.IsWWWSuccess)
 							{
 								if ( WWWWrapper.I.GetWWWText()!= null && WWWWrapper.I.GetWWWText().Length  > 0 )
 								{
@@ -1061,7 +1061,7 @@ public class BattleSelect
 						case E_MATCHING_RESULT_STATE.WAIT:
 							if (WWWWrapper.I.IsConnecting == false)
 							{
-								if (WWWWrapper.I.IsWWWScucess)
+								if (WWWWrapper.I.IsWWWSuccess)
 								{
 									if( GameData.I.GetVal(GameData.E_VAL.MATCHING_WIN_SEND_RSV_COUNT) > 0 ){
 										// マッチング勝ち.
@@ -1122,7 +1122,7 @@ public class BattleSelect
 				case E_STATE.MATCHING_BEFORE_PARTY_SEND:
 					if (WWWWrapper.I.IsConnecting == false)
 					{
-						if (WWWWrapper.I.IsWWWScucess)
+						if (WWWWrapper.I.IsWWWSuccess)
 						{
 							bool bAllSent = true;
 							//パーティ送信.
